@@ -9,7 +9,7 @@ namespace JalviNix
     /// </summary>
     class NotesCIDImage
     {
-        public NotesCIDImage(String type, String cid, String image, XmlNode node, String attributes)
+        public NotesCIDImage(String type, String cid, String image, XmlNode node, XmlAttributeCollection attributes)
         {
             this.Type = type;
             this.CID = cid;
@@ -21,7 +21,7 @@ namespace JalviNix
         public String CID { get; set; }
         public String Image { get; set; }
         public XmlNode XmlNode { get; set; }
-        public String Attributes { get; set; }
+        public XmlAttributeCollection Attributes { get; set; }
 
     }
 }

@@ -3,6 +3,7 @@ using System.Web;
 using System.Collections.Generic;
 using System.Linq;
 using Domino;
+using JalviNix;
 using Aspose.Email.Mapi;
 using Aspose.Email;
 using System.IO;
@@ -17,7 +18,7 @@ namespace NordeLix
         /// so a stage that fails only leaves its field unset. If anything fails before the
         /// MailMessage is converted, the caller gets the blank MapiMessage created here.
         /// </summary>
-        private MapiMessage Action(NotesDocument _doc)
+        private MapiMessage ToMapiMessageCustom(NotesDocument _doc)
         {
             MapiMessage Local_mapimsg = new MapiMessage();         
 
@@ -28,10 +29,10 @@ namespace NordeLix
                     // MIME conversion is off while the document is exported as DXL, so rich text
                     // comes out in native form with picture and urllink elements. It is switched
                     // back on before the header items are read.
-                    session.ConvertMime = false;
+                    m_session.ConvertMime = false;
                     _doc.GetFirstItem("Form");
                     string Local_xmlString = string.Empty;
-                    NotesDXLExporter Local_dxlexp = session.CreateDXLExporter();
+                    NotesDXLExporter Local_dxlexp = m_session.CreateDXLExporter();
                     Local_dxlexp.ConvertNotesbitmapsToGIF = true;
                     // No DOCTYPE is written, so the export parses as a plain XML fragment without
                     // needing a DTD.
@@ -42,7 +43,7 @@ namespace NordeLix
                     // in the exported document.
                     Local_xmldoc.XmlResolver = null;
                     Local_xmldoc.InnerXml = Local_dxl;
-                    List<LocalDocLinks> Local_notesLinks = new List<LocalDocLinks>();
+                    List<NotesCIDImage> Local_notesLinks = new List<NotesCIDImage>();
                     // GetElementsByTagName returns a live list. It is evaluated only when it is
                     // enumerated, so it reflects the par removals made below.
                     XmlNodeList Local_pictureList = Local_xmldoc.GetElementsByTagName("picture");
@@ -76,30 +77,30 @@ namespace NordeLix
                                     {
                                         // The base64 image text is copied into the link object
                                         // here, before the picture's children are cleared.
-                                        Local_notesLinks.Add(new LocalDocLinks(Local_innerChild.Name, Local_cid, Local_innerChild.InnerText.Trim('\n'), Local_childNode, Local_childNode.Attributes));
+                                        Local_notesLinks.Add(new NotesCIDImage(Local_innerChild.Name, Local_cid, Local_innerChild.InnerText.Trim('\n'), Local_childNode, Local_childNode.Attributes));
                                         // Only the first gif, jpeg or jpg child of a picture is
                                         // taken.
                                         break;
                                     }
                                 }                               
                             }
-                            foreach (LocalDocLinks _docLink in Local_notesLinks)
+                            foreach (NotesCIDImage _docLink in Local_notesLinks)
                             {
                                 // The picture keeps its own element, but its contents are replaced
                                 // by a single img whose src is "cid:" plus the id. The linked
                                 // resource added later must use that same id.
-                                _docLink.GetChildNodes().RemoveAll();
+                                _docLink.XmlNode.RemoveAll();
                                 XmlNode _xnode1 = Local_xmldoc.CreateElement("img");
                                 XmlAttribute _xatt2 = Local_xmldoc.CreateAttribute("src");
                                 // This "cid:" value must match the ContentId set on the linked
                                 // resource, or the mail client will not show the image inline.
-                                _xatt2.Value = "cid:" + _docLink.GetIdentifier();
+                                _xatt2.Value = "cid:" + _docLink.CID;
                                 _xnode1.Attributes.Append(_xatt2);
-                                foreach (XmlAttribute attr in _docLink.ReturnAttributes())
+                                foreach (XmlAttribute attr in _docLink.Attributes)
                                 {
                                     _xnode1.Attributes.Append(attr);
                                 }
-                                _docLink.GetChildNodes().AppendChild(_xnode1);                     
+                                _docLink.XmlNode.AppendChild(_xnode1);                     
                             }
                         }
                         catch (Exception) { }
@@ -203,14 +204,14 @@ namespace NordeLix
                     // Inline images are attached only when the body actually contains an img tag.
                     if (Local_xmlString.Contains("<img"))
                     {
-                        foreach (LocalDocLinks _embLink in Local_notesLinks)
+                        foreach (NotesCIDImage _embLink in Local_notesLinks)
                         {
                             try
                             {
                                 // If the stored text is not valid base64, Convert.FromBase64String
                                 // throws. Only that one image is skipped.
-                                LinkedResource Local_res = new LinkedResource(new MemoryStream(Convert.FromBase64String(_embLink.GetEmbObjectValues())), "image/" + _embLink.GetExtension());
-                                Local_res.ContentId = _embLink.GetIdentifier();                              
+                                LinkedResource Local_res = new LinkedResource(new MemoryStream(Convert.FromBase64String(_embLink.Image)), "image/" + _embLink.Type);
+                                Local_res.ContentId = _embLink.CID;                              
                                 Local_msg.LinkedResources.Add(Local_res);                         
                             }
                             catch (Exception) { }
@@ -231,13 +232,13 @@ namespace NordeLix
                         // The picture link list is replaced by links parsed from the decoded
                         // attachment markup. Its entries become linked resources in the same way
                         // as the pictures above.
-                        Local_notesLinks = convertNodesToMsg(Local_data);
-                        foreach (LocalDocLinks _docLink in Local_notesLinks)
+                        Local_notesLinks = GetMembers(Local_data);
+                        foreach (NotesCIDImage _docLink in Local_notesLinks)
                         {
                             try
                             {
-                                LinkedResource Local_res = new LinkedResource(new MemoryStream(Convert.FromBase64String(_docLink.GetEmbObjectValues())), "image/" + _docLink.GetExtension());
-                                Local_res.ContentId = _docLink.GetIdentifier();                              
+                                LinkedResource Local_res = new LinkedResource(new MemoryStream(Convert.FromBase64String(_docLink.Image)), "image/" + _docLink.Type);
+                                Local_res.ContentId = _docLink.CID;                              
                                 Local_msg.LinkedResources.Add(Local_res);                       
                             }
                             catch (Exception) { }
@@ -256,7 +257,7 @@ namespace NordeLix
                     Local_xmlString = Local_xmlString.Replace("<anchor>", "");
                     // The whole body is decoded in "htmlBody" mode before it is assigned.
                     Local_msg.HtmlBody = htmlDecode(Local_xmlString, "htmlBody");
-                    session.ConvertMime = true;
+                    m_session.ConvertMime = true;
                     try
                     {
                         string Local_bcclist = string.Empty;
@@ -415,7 +416,7 @@ namespace NordeLix
                         if (_doc.GetFirstItem("Subject") != null)
                         {
                             // Only the first value of a multi-value Subject is used.
-                            Local_msg.Subject = getFirstValue(_doc.GetItemValue("Subject"));
+                            Local_msg.Subject = DisplayString(_doc.GetItemValue("Subject"));
                         }
                         else
                         {
@@ -429,12 +430,12 @@ namespace NordeLix
                         string Local_from = string.Empty;
                         if (_doc.GetItemValue("From") != null)
                         {
-                            Local_from = getFirstValue(_doc.GetItemValue("From"));
+                            Local_from = DisplayString(_doc.GetItemValue("From"));
                             // A sender in hierarchical form is replaced by the internet address in
                             // INetFrom.
                             if (Local_from.StartsWith("CN="))
                             {
-                                Local_from = getFirstValue(_doc.GetItemValue("INetFrom"));
+                                Local_from = DisplayString(_doc.GetItemValue("INetFrom"));
                             }
                         }
                         if (Local_from == string.Empty)
@@ -522,11 +523,11 @@ namespace NordeLix
                         {
                             // DeliveredDate is preferred. PostedDate is used only when
                             // DeliveredDate cannot be read or converted.
-                            Local_msg.Date = Convert.ToDateTime(getFirstValue(_doc.GetItemValue("DeliveredDate")));
+                            Local_msg.Date = Convert.ToDateTime(DisplayString(_doc.GetItemValue("DeliveredDate")));
                         }
                         catch (Exception)
                         {
-                            Local_msg.Date = Convert.ToDateTime(getFirstValue(_doc.GetItemValue("PostedDate")));
+                            Local_msg.Date = Convert.ToDateTime(DisplayString(_doc.GetItemValue("PostedDate")));
                         }                      
                     }
                     catch (Exception) { }
@@ -534,7 +535,7 @@ namespace NordeLix
                     {
                         // DeliveredDate is applied again outside the recipient block, so the date
                         // is still set when the To handling throws.
-                        Local_msg.Date = Convert.ToDateTime(getFirstValue(_doc.GetItemValue("DeliveredDate")));
+                        Local_msg.Date = Convert.ToDateTime(DisplayString(_doc.GetItemValue("DeliveredDate")));
                     }
                     catch (Exception) { } 
 
@@ -561,7 +562,7 @@ namespace NordeLix
                                             string Local_tempDir = Path.GetFullPath(Path.GetTempPath());
                                             // The attachment name is decoded and joined to the
                                             // temp folder, then normalised by Path.GetFullPath.
-                                            Local_path = Path.GetFullPath(Local_tempDir + decodeAttachmentName(_obj.Name, "htmlBody"));
+                                            Local_path = Path.GetFullPath(Local_tempDir + htmlDecode(_obj.Name, "htmlBody"));
                                             // Any name that resolves outside the temp folder is
                                             // skipped, for example one containing "..\". So is a
                                             // name that resolves to the temp folder itself.
@@ -598,17 +599,17 @@ namespace NordeLix
                         }
                         try
                         {
-                            Local_mapimsg.DeliveryTime = Convert.ToDateTime(getFirstValue(_doc.GetItemValue("DeliveredDate")));
+                            Local_mapimsg.DeliveryTime = Convert.ToDateTime(DisplayString(_doc.GetItemValue("DeliveredDate")));
                         }
                         catch (Exception)
                         {
-                            Local_mapimsg.DeliveryTime = Convert.ToDateTime(getFirstValue(_doc.GetItemValue("DeliveredDate")));
+                            Local_mapimsg.DeliveryTime = Convert.ToDateTime(DisplayString(_doc.GetItemValue("DeliveredDate")));
                         }
                         try
                         {
                             // The client submit time uses the same DeliveredDate value as the
                             // delivery time.
-                            Local_mapimsg.ClientSubmitTime = Convert.ToDateTime(getFirstValue(_doc.GetItemValue("DeliveredDate")));
+                            Local_mapimsg.ClientSubmitTime = Convert.ToDateTime(DisplayString(_doc.GetItemValue("DeliveredDate")));
                         }
                         catch (Exception) { }
                     }
@@ -622,6 +623,32 @@ namespace NordeLix
             // If the outer try failed before the conversion above, the returned MapiMessage is the
             // empty one created at the start.
             return Local_mapimsg;
+        }
+
+        /// <summary>
+        /// Decodes the HTML character references in the text, for example "&amp;amp;" to "&amp;".
+        /// </summary>
+        private string htmlDecode(string text)
+        {
+            return HttpUtility.HtmlDecode(text);
+        }
+
+        /// <summary>
+        /// Decodes the HTML character references in a message part; the part's name, such as
+        /// "htmlBody", says what the text is.
+        /// </summary>
+        private string htmlDecode(string text, string part)
+        {
+            return htmlDecode(text);
+        }
+
+        /// <summary>
+        /// Gives the node's markup as it stands; the caller turns its par, picture and anchor tags
+        /// into HTML.
+        /// </summary>
+        private string convertNodesToMsg(XmlNode node)
+        {
+            return node.OuterXml;
         }
     }
 }

@@ -739,9 +739,9 @@ namespace NordeLix
                     }
                 }
             }
-            // The contact is written as a vCard into memory and then read back as a message.
+            // The contact is written as MSG into memory and then read back as a message.
             MemoryStream msContact = new MemoryStream();
-            ToContact.Save(msContact, Aspose.Email.Mapi.ContactSaveFormat.VCard);
+            ToContact.Save(msContact, Aspose.Email.Mapi.ContactSaveFormat.Msg);
 
             return Aspose.Email.Mapi.MapiMessage.FromStream(msContact);
         }

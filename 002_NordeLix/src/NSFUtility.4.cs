@@ -106,7 +106,7 @@ namespace NordeLix
             try { Calendar.Location = (string)Mail.GetItemValue("Location")[0]; }
             catch (Exception) { }
 
-            try { Calendar.Subject = RemoveDays(Mail.GetFirstItem("Subject").Text, "Starts"); }
+            try { Calendar.Subject = ReplaceFilterString(Mail.GetFirstItem("Subject").Text, "Starts"); }
             catch (Exception) { }
             // Text dates are taken as local time and converted to UTC; the fallback below assigns
             // unconverted values.

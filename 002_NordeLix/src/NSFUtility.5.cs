@@ -41,7 +41,7 @@ namespace NordeLix
             }
             catch (Exception ex) { }
 
-            string from = GetItemString(Mail.GetItemValue("From"));
+            string from = DisplayString(Mail.GetItemValue("From"));
             // Names with "/" lose "CN=" and have "O=" replaced by "@". Any "/" left afterwards
             // also becomes "@".
             if (from.Contains("/"))
@@ -50,7 +50,7 @@ namespace NordeLix
             }
             from = from.Replace('/', '@');
 
-            string Text = GetItemString(Mail.GetItemValue("MeetingType"));
+            string Text = DisplayString(Mail.GetItemValue("MeetingType"));
             // MeetingType picks the message class. Only type 3 passes organizer and recipients to
             // the constructor. Any value other than 1 to 4 falls through to the reminder class.
             if (Text == "1")
@@ -79,22 +79,22 @@ namespace NordeLix
             bool Result = false;
             // A reminder is set only when Alarm parses as a boolean true. Any other text leaves it
             // off.
-            Calendar.ReminderSet = bool.TryParse(GetItemString(Mail.GetItemValue("Alarm")), out Result) && Result;
+            Calendar.ReminderSet = bool.TryParse(DisplayString(Mail.GetItemValue("Alarm")), out Result) && Result;
             if (Calendar.ReminderSet)
             {
                 try
                 {
                     // If RepeatCount does not parse, the sound is not copied either, because it
                     // follows inside the same try.
-                    Calendar.ReminderDelta = int.Parse(GetItemString(Mail.GetItemValue("RepeatCount")));
-                    Calendar.ReminderFileParameter = GetItemString(Mail.GetItemValue("AlarmSound"));
+                    Calendar.ReminderDelta = int.Parse(DisplayString(Mail.GetItemValue("RepeatCount")));
+                    Calendar.ReminderFileParameter = DisplayString(Mail.GetItemValue("AlarmSound"));
                 }
                 catch (Exception ex)
                 { }
             }
             try
             {
-                Calendar.Sequence = int.Parse(GetItemString(Mail.GetItemValue("AppointmentSeq")));
+                Calendar.Sequence = int.Parse(DisplayString(Mail.GetItemValue("AppointmentSeq")));
             }
             catch (Exception ex)
             { }
@@ -102,7 +102,7 @@ namespace NordeLix
             //Set Meeting UID
             try
             {
-                Calendar.Uid = GetItemString(Mail.GetItemValue("icaluid"));
+                Calendar.Uid = DisplayString(Mail.GetItemValue("icaluid"));
             }
             catch (Exception ex)
             { }
@@ -125,7 +125,7 @@ namespace NordeLix
             //Set Appointment location
             try
             {
-                Calendar.Location = GetItemString(Mail.GetItemValue("Location"));
+                Calendar.Location = DisplayString(Mail.GetItemValue("Location"));
             }
             catch (Exception ex)
             { }
@@ -169,7 +169,7 @@ namespace NordeLix
                 // entries that are not appointments.
                 object[] Items = (object[])Mail.GetItemValue("$REF");
 
-                if (GetItemString(Mail.GetItemValue("Form")) == "Appointment")
+                if (DisplayString(Mail.GetItemValue("Form")) == "Appointment")
                 {
                     foreach (object Item in Items)
                     {
@@ -181,22 +181,22 @@ namespace NordeLix
                     // gets shift 1, the third shift 2, and so on.
                     if (ht.Contains(Calendar.Subject + refKey) == true)
                     {
-                        Calendar.StartDate = Convert.ToDateTime(GetShiftedItemValue(Mail.GetItemValue("StartDateTime"), (int)ht[Calendar.Subject + refKey]));
-                        Calendar.EndDate = Convert.ToDateTime(GetShiftedItemValue(Mail.GetItemValue("EndDateTime"), (int)ht[Calendar.Subject + refKey]));
+                        Calendar.StartDate = Convert.ToDateTime(DisplayStringByIndex(Mail.GetItemValue("StartDateTime"), (int)ht[Calendar.Subject + refKey]));
+                        Calendar.EndDate = Convert.ToDateTime(DisplayStringByIndex(Mail.GetItemValue("EndDateTime"), (int)ht[Calendar.Subject + refKey]));
                         ht[Calendar.Subject + refKey] = (int)ht[Calendar.Subject + refKey] + 1;
                     }
                     else
                     {
                         ht.Add(Calendar.Subject + refKey, 1);
 
-                        Calendar.StartDate = Convert.ToDateTime(GetItemString(Mail.GetItemValue("StartDateTime")));
-                        Calendar.EndDate = Convert.ToDateTime(GetItemString(Mail.GetItemValue("EndDateTime")));
+                        Calendar.StartDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("StartDateTime")));
+                        Calendar.EndDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("EndDateTime")));
                     }
                 }
                 else
                 {
-                    Calendar.StartDate = Convert.ToDateTime(GetItemString(Mail.GetItemValue("StartDateTime")));
-                    Calendar.EndDate = Convert.ToDateTime(GetItemString(Mail.GetItemValue("EndDateTime")));
+                    Calendar.StartDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("StartDateTime")));
+                    Calendar.EndDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("EndDateTime")));
                 }
             }
 

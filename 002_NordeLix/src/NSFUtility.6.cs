@@ -24,13 +24,13 @@ namespace NordeLix
             { }
             try
             {
-                cal.Location = GetValue(Mail.GetItemValue("<unreadable-1>"));
+                cal.Location = DisplayString(Mail.GetItemValue("<unreadable-1>"));
             }
             catch (System.Exception ex)
             { }
             try
             {
-                cal.Subject = CleanText(Mail.GetFirstItem("<unreadable-2>").Text, "<unreadable-3>");
+                cal.Subject = ReplaceFilterString(Mail.GetFirstItem("<unreadable-2>").Text, "<unreadable-3>");
             }
             catch (System.Exception ex)
             { }
@@ -57,7 +57,7 @@ namespace NordeLix
                 // The instance dates are concatenated into a key together with the subject, so
                 // separate documents of the same series share one counter in recurrenceIndex.
                 object[] instanceDates = (object[])Mail.GetItemValue("<unreadable-6>");
-                string repeats = GetValue(Mail.GetItemValue("<unreadable-7>"));
+                string repeats = DisplayString(Mail.GetItemValue("<unreadable-7>"));
                 if (repeats == "<unreadable-8>")
                 {
                     foreach (object date in instanceDates)
@@ -69,8 +69,8 @@ namespace NordeLix
                     // document reads index 1 and the count becomes 2.
                     if (recurrenceIndex.Contains(cal.Subject + repeatKey))
                     {
-                        cal.StartDate = Convert.ToDateTime(GetValueAt(Mail.GetItemValue("<unreadable-4>"), (int)recurrenceIndex[cal.Subject + repeatKey]));
-                        cal.EndDate = Convert.ToDateTime(GetValueAt(Mail.GetItemValue("<unreadable-5>"), (int)recurrenceIndex[cal.Subject + repeatKey]));
+                        cal.StartDate = Convert.ToDateTime(DisplayStringByIndex(Mail.GetItemValue("<unreadable-4>"), (int)recurrenceIndex[cal.Subject + repeatKey]));
+                        cal.EndDate = Convert.ToDateTime(DisplayStringByIndex(Mail.GetItemValue("<unreadable-5>"), (int)recurrenceIndex[cal.Subject + repeatKey]));
                         recurrenceIndex[cal.Subject + repeatKey] = (int)recurrenceIndex[cal.Subject + repeatKey] + 1;
                     }
                     else
@@ -78,48 +78,48 @@ namespace NordeLix
                         // The first document of a series uses the first value and records 1 as the
                         // next index to use.
                         recurrenceIndex.Add(cal.Subject + repeatKey, 1);
-                        cal.StartDate = Convert.ToDateTime(GetValue(Mail.GetItemValue("<unreadable-4>")));
-                        cal.EndDate = Convert.ToDateTime(GetValue(Mail.GetItemValue("<unreadable-5>")));
+                        cal.StartDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("<unreadable-4>")));
+                        cal.EndDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("<unreadable-5>")));
                     }
                 }
                 else
                 {
-                    cal.StartDate = Convert.ToDateTime(GetValue(Mail.GetItemValue("<unreadable-4>")));
-                    cal.EndDate = Convert.ToDateTime(GetValue(Mail.GetItemValue("<unreadable-5>")));
+                    cal.StartDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("<unreadable-4>")));
+                    cal.EndDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("<unreadable-5>")));
                 }
             }
 
             bool reminder = false;
             // ReminderSet is true only when the value parses as a boolean and is true; an empty or
             // unparseable value leaves the reminder off.
-            cal.ReminderSet = bool.TryParse(GetValue(Mail.GetItemValue("<unreadable-9>")), out reminder) && reminder;
+            cal.ReminderSet = bool.TryParse(DisplayString(Mail.GetItemValue("<unreadable-9>")), out reminder) && reminder;
             if (cal.ReminderSet)
             {
                 try
                 {
                     // The delta and file parameter share one try block, so a non-numeric delta
                     // also skips the file parameter.
-                    cal.ReminderDelta = int.Parse(GetValue(Mail.GetItemValue("<unreadable-10>")));
-                    cal.ReminderFileParameter = GetValue(Mail.GetItemValue("<unreadable-11>"));
+                    cal.ReminderDelta = int.Parse(DisplayString(Mail.GetItemValue("<unreadable-10>")));
+                    cal.ReminderFileParameter = DisplayString(Mail.GetItemValue("<unreadable-11>"));
                 }
                 catch (System.Exception ex)
                 { }
             }
             try
             {
-                cal.Sequence = int.Parse(GetValue(Mail.GetItemValue("<unreadable-12>")));
+                cal.Sequence = int.Parse(DisplayString(Mail.GetItemValue("<unreadable-12>")));
             }
             catch (System.Exception ex)
             { }
             try
             {
-                cal.Uid = GetValue(Mail.GetItemValue("<unreadable-13>"));
+                cal.Uid = DisplayString(Mail.GetItemValue("<unreadable-13>"));
             }
             catch (System.Exception ex)
             { }
 
             string attendees = string.Empty;
-            string chair = GetValue(Mail.GetItemValue("<unreadable-14>"));
+            string chair = DisplayString(Mail.GetItemValue("<unreadable-14>"));
             if (chair.Contains("<unreadable-15>"))
             {
                 chair = chair.Replace("<unreadable-15>", string.Empty).Replace("<unreadable-16>", string.Empty).Replace("<unreadable-17>", "<unreadable-18>");

@@ -51,7 +51,7 @@ namespace NordeLix
                 {
                     // Only the first element of the converted value is kept, and it is stored at
                     // category index 1.
-                    mapimessage.Categories[1] = DisplayString(item.Text);
+                    mapimessage.Categories[1] = DisplayString(item.Values);
                 }
 
             }
@@ -111,7 +111,7 @@ namespace NordeLix
                 }
                 if (item.Name == "Categories")
                 {
-                    mapimessage.Categories[1] = DisplayString(item.Text);
+                    mapimessage.Categories[1] = DisplayString(item.Values);
                 }
             }
             if (Mail.HasEmbedded)
@@ -442,6 +442,14 @@ namespace NordeLix
         {
             byte[] decBytes = Convert.FromBase64String(i);
             return Encoding.UTF8.GetString(decBytes);
+        }
+        /// <summary>
+        /// Takes every occurrence of the filter string out of the text, for example "Starts" out
+        /// of a calendar subject.
+        /// </summary>
+        private string ReplaceFilterString(string text, string filter)
+        {
+            return text.Replace(filter, string.Empty);
         }
         private string ck(string i)
         {

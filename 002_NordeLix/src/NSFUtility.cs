@@ -1,4 +1,5 @@
 using Domino;
+using JalviNix;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,6 +21,9 @@ namespace NordeLix
         }
 
         private Hashtable attachMEMBERS = new Hashtable();
+        private Hashtable dicStart = new Hashtable();
+        private Hashtable ht = new Hashtable();
+        private Hashtable recurrenceIndex = new Hashtable();
 
         #region "Convert Attachements"
 
@@ -87,9 +91,9 @@ namespace NordeLix
         /// parse error, including running past the end of the text, stops the loop and returns the
         /// members collected so far.
         /// </summary>
-        private List<MemberInfo> GetMembers(string mimeText)
+        private List<NotesCIDImage> GetMembers(string mimeText)
         {
-            List<MemberInfo> lstMembers = new List<MemberInfo>();
+            List<NotesCIDImage> lstMembers = new List<NotesCIDImage>();
             int iPos = mimeText.IndexOf("Content-Type:");
             while (iPos > -1)
             {
@@ -122,7 +126,7 @@ namespace NordeLix
                     iLength = strContent.LastIndexOf("\r\n");
                     strContent = strContent.Substring(0, iLength + 1);
 
-                    lstMembers.Add(new MemberInfo(strFileName, strCid, strContent, null, null));
+                    lstMembers.Add(new NotesCIDImage(strFileName, strCid, strContent, null, null));
                     //Set the string pos to parse next field.
                     mimeText = mimeText.Substring(mimeText.IndexOf("\r\n") + 6);
                     //Get the next pos.
