@@ -16,6 +16,7 @@ namespace JalviNix
         TLLInterface tlli = new TLLInterface(JalviNix.Properties.Resources.NSF_to_PST_Converter, "YOUR_LICENSE_KEY");
         Domino.NotesDatabase NSFDatabase;
         Domino.NotesSession session;
+        NSFUtility NSF;
         String folderId;
         bool Selected;
         List<String> CheckedNodeList ;
