@@ -127,6 +127,10 @@ namespace Aspose.Email.Mapi
 
         internal virtual MapiRecipientCollection Recipients => new MapiRecipientCollection();
 
+        /// <summary>Attachments other than inline pictures; MAPI derives the has-attachment
+        /// flag from them.</summary>
+        private bool HasAttachments => Attachments.Any(a => a.ContentId == null);
+
         /// <summary>Property id (MS-OXPROPS) and value; the value's type gives the property type.</summary>
         internal virtual Dictionary<ushort, object> Properties()
         {
@@ -135,8 +139,8 @@ namespace Aspose.Email.Mapi
                 [0x001A] = MessageClass,
                 [0x0037] = Subject,
                 [0x1000] = Body,
-                [0x0E07] = (int)Flags,
-                [0x0E1B] = Attachments.Any(a => a.ContentId == null),
+                [0x0E07] = (int)(Flags | (HasAttachments ? MapiMessageFlags.MSGFLAG_HASATTACH : 0)),
+                [0x0E1B] = HasAttachments,
                 [0x0E04] = Recipients.Display(MapiRecipientType.MAPI_TO),
                 [0x0E03] = Recipients.Display(MapiRecipientType.MAPI_CC),
                 [0x0E02] = Recipients.Display(MapiRecipientType.MAPI_BCC),

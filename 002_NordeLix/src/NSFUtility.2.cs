@@ -143,34 +143,35 @@ namespace NordeLix
                                     {
                                         case "Function":
                                             // Assigning InnerXml parses the string as XML. If that
-                                            // parse throws, the per-link catch skips the link,
-                                            // which then keeps only its remaining children.
-                                            _node.InnerXml = "</image></oleobject>" + Local_hLink + "(Function)" + _node.InnerXml + "</a>. " ;
+                                            // parse throws, as it does for an anchor left open,
+                                            // the per-link catch skips the link, which has lost
+                                            // its children by then.
+                                            _node.InnerXml = Local_hLink + "(Function)" + _node.InnerXml + "</a>. " ;
                                             break;
                                         case "NotesFragment":
-                                            _node.InnerXml = "</image></oleobject>" + Local_hLink + "(Notes Fragment)" + _node.InnerXml +". ";
+                                            _node.InnerXml = Local_hLink + "(Notes Fragment)" + _node.InnerXml +". ";
                                             break;
                                         case "NotesView":
-                                            _node.InnerXml = "</image></oleobject>" + Local_hLink + "(Notes View)" + _node.InnerXml +" ";
+                                            _node.InnerXml = Local_hLink + "(Notes View)" + _node.InnerXml +" ";
                                             break;
                                         case "NotesDatabase":
-                                            _node.InnerXml = "</image></oleobject>" + Local_hLink + "(Notes Database)" + _node.InnerXml + ". ";
+                                            _node.InnerXml = Local_hLink + "(Notes Database)" + _node.InnerXml + ". ";
                                             break;
                                         case "NotesDocument":
-                                            _node.InnerXml = "</image></oleobject>" + Local_hLink + "(Notes Document)" + _node.InnerXml +" ";
+                                            _node.InnerXml = Local_hLink + "(Notes Document)" + _node.InnerXml +" ";
                                             break;
                                         case "Element":
-                                            _node.InnerXml = "</image></oleobject>" + Local_hLink + "(Element)" +_node.InnerXml + ". ";
+                                            _node.InnerXml = Local_hLink + "(Element)" +_node.InnerXml + ". ";
                                             break;
                                         case "NotesLink":
-                                            _node.InnerXml = "</image></oleobject>" + Local_hLink + "(Notes Link)" + _node.InnerXml + " ";
+                                            _node.InnerXml = Local_hLink + "(Notes Link)" + _node.InnerXml + " ";
                                             break;
                                         default: break;
                                     }
                                 }
                                 else
                                 {
-                                    _node.InnerXml = "</image></oleobject>" + Local_hLink + " (Web-Page)" +_node.InnerXml + "</a>. ";
+                                    _node.InnerXml = Local_hLink + " (Web-Page)" +_node.InnerXml + "</a>. ";
                                 }
                             }
                             catch (Exception) { }
