@@ -26,6 +26,7 @@ namespace JalviNix
             this.textDate = new System.Windows.Forms.TextBox();
             this.textBody = new System.Windows.Forms.TextBox();
             this.listAttachments = new System.Windows.Forms.ListBox();
+            this.btnClose = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
             // labelFrom
@@ -113,12 +114,27 @@ namespace JalviNix
             this.listAttachments.Size = new System.Drawing.Size(500, 56);
             this.listAttachments.TabIndex = 5;
             // 
+            // btnClose
+            // 
+            this.btnClose.BackColor = System.Drawing.Color.White;
+            this.btnClose.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.btnClose.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.btnClose.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.btnClose.ForeColor = System.Drawing.Color.FromArgb(67, 130, 197);
+            this.btnClose.Location = new System.Drawing.Point(495, 496);
+            this.btnClose.Name = "btnClose";
+            this.btnClose.Size = new System.Drawing.Size(105, 31);
+            this.btnClose.TabIndex = 6;
+            this.btnClose.Text = "Close";
+            this.btnClose.UseVisualStyleBackColor = false;
+            // 
             // Mail
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.Color.White;
-            this.ClientSize = new System.Drawing.Size(610, 498);
+            this.CancelButton = this.btnClose;
+            this.ClientSize = new System.Drawing.Size(610, 537);
             this.Controls.Add(this.labelFrom);
             this.Controls.Add(this.labelTo);
             this.Controls.Add(this.labelSubject);
@@ -130,6 +146,7 @@ namespace JalviNix
             this.Controls.Add(this.textDate);
             this.Controls.Add(this.textBody);
             this.Controls.Add(this.listAttachments);
+            this.Controls.Add(this.btnClose);
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "Mail";
@@ -150,5 +167,6 @@ namespace JalviNix
         private System.Windows.Forms.TextBox textDate;
         private System.Windows.Forms.TextBox textBody;
         private System.Windows.Forms.ListBox listAttachments;
+        private System.Windows.Forms.Button btnClose;
     }
 }

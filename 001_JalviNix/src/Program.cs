@@ -29,7 +29,8 @@ namespace JalviNix
                 files.AddRange(openFileDialog.FileNames);
             }
             TLLInterface tlli = new TLLInterface(JalviNix.Properties.Resources.NSF_to_PST_Converter, "YOUR_LICENSE_KEY");
-            Application.Run(new SearchMails(BuildTree(files), tlli.MyLicense == null || tlli.MyLicense.IsDemo));
+            // Shown modally, so that its Cancel button, which sets DialogResult, closes it.
+            new SearchMails(BuildTree(files), tlli.MyLicense == null || tlli.MyLicense.IsDemo).ShowDialog();
         }
 
         /// <summary>

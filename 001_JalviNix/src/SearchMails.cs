@@ -460,10 +460,15 @@ namespace JalviNix
             {
                 searchThread.Abort();
             }
-            // Unchecking each root clears its whole subtree through AfterCheck.
+            // Unchecking each root and its folders clears the subtree through AfterCheck. A root
+            // that is already unchecked raises no AfterCheck, so its folders are unchecked here.
             foreach (TreeNode node in treeViewSearch.Nodes)
             {
                 node.Checked = false;
+                foreach (TreeNode child in node.Nodes)
+                {
+                    child.Checked = false;
+                }
             }
         }
 
