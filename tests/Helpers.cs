@@ -36,22 +36,32 @@ namespace JalviNix.Tests
         /// <summary>A document of a database of its own, made of the given items' DXL.</summary>
         public static NotesDocument Document(string items)
         {
+            return Document(Database(items), "Test", 1);
+        }
+
+        /// <summary>A database file titled and with one view named "Test", over documents made of
+        /// the given items' DXL.</summary>
+        public static string Database(params string[] documents)
+        {
             string file = Path.GetTempFileName();
-            File.WriteAllText(file, "<database title='Test'><view name='Test'><entry unid='D1'/></view><document><noteinfo unid='D1'/>" + items + "</document></database>");
-            return Document(file, "Test", 1);
+            File.WriteAllText(file, "<database title='Test'><view name='Test'>" + string.Concat(documents.Select((d, i) => "<entry unid='D" + i + "'/>"))
+                + "</view>" + string.Concat(documents.Select((d, i) => "<document><noteinfo unid='D" + i + "'/>" + d + "</document>")) + "</database>");
+            return file;
         }
     }
 
-    /// <summary>The search window over both sample databases, as Program starts it, with its
-    /// handle made so that the search can Invoke onto it.</summary>
+    /// <summary>The search window over the databases (by default both samples), as Program starts it, with its
+    /// handle made so that the search can Invoke onto it (and its list's, for selection).</summary>
     sealed class Window : IDisposable
     {
         const BindingFlags Members = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
-        public readonly SearchMails Form = new SearchMails(Program.BuildTree(new[] { Samples.Mail, Samples.Notebook }), true);
+        public readonly SearchMails Form;
 
-        public Window()
+        public Window(params string[] databases)
         {
+            Form = new SearchMails(Program.BuildTree(databases.Length > 0 ? databases : new[] { Samples.Mail, Samples.Notebook }), true);
             IntPtr handle = Form.Handle;
+            handle = Rows.Handle;
         }
 
         public T Get<T>(string field) => (T)typeof(SearchMails).GetField(field, Members).GetValue(Form);
