@@ -123,7 +123,7 @@ namespace Domino
 
         public dynamic Items => Dxl.Children(document, "item").Select(i => (object)new NotesItem(i)).ToArray();
 
-        public bool HasEmbedded => Files().Any();
+        public bool HasEmbedded => Dxl.Files(document).Any();
 
         /// <summary>Item names are matched without regard to case, as Notes does.</summary>
         public NotesItem GetFirstItem(string name)
@@ -141,7 +141,7 @@ namespace Domino
 
         public NotesEmbeddedObject GetAttachment(string name)
         {
-            XmlElement file = Files().FirstOrDefault(f => f.GetAttribute("name") == name);
+            XmlElement file = Dxl.Files(document).FirstOrDefault(f => f.GetAttribute("name") == name);
             return file == null ? null : new NotesEmbeddedObject(file);
         }
 
@@ -157,11 +157,6 @@ namespace Domino
             {
                 return new NotesMIMEEntity(MimeEntity.Load(stream), null);
             }
-        }
-
-        private IEnumerable<XmlElement> Files()
-        {
-            return document.SelectNodes(".//*[local-name()='file']").Cast<XmlElement>();
         }
 
         internal string OuterXml() => document.OuterXml;
@@ -191,7 +186,7 @@ namespace Domino
                     case "mime":
                         return new object[] { value.InnerText };
                     case "object":
-                        return value.SelectNodes(".//*[local-name()='file']").Cast<XmlElement>().Select(f => (object)f.GetAttribute("name")).ToArray();
+                        return Dxl.Files(value).Select(f => (object)f.GetAttribute("name")).ToArray();
                     default:
                         return (value.LocalName.EndsWith("list") ? value.ChildNodes.OfType<XmlElement>() : new[] { value }).Select(Dxl.Value).ToArray();
                 }
@@ -360,6 +355,12 @@ namespace Domino
         internal static IEnumerable<XmlElement> Children(XmlNode node, string name)
         {
             return node.ChildNodes.OfType<XmlElement>().Where(e => e.LocalName == name);
+        }
+
+        /// <summary>The attached files anywhere below the node.</summary>
+        internal static IEnumerable<XmlElement> Files(XmlNode node)
+        {
+            return node.SelectNodes(".//*[local-name()='file']").Cast<XmlElement>();
         }
 
         internal static string Unid(XmlElement document)

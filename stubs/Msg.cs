@@ -117,7 +117,7 @@ namespace Aspose.Email.Mapi
                     }
                     writer.Write(data.Length);
                     writer.Write(0);
-                    using (CfbStream substorage = storage.CreateStream("__substg1.0_" + tag.ToString("X8")))
+                    using (CfbStream substorage = storage.CreateStream(Substream(tag)))
                     {
                         substorage.Write(data, 0, data.Length);
                     }
@@ -177,13 +177,13 @@ namespace Aspose.Email.Mapi
                 switch (tag & 0xFFFF)
                 {
                     case 0x001F:
-                        properties[id] = Encoding.Unicode.GetString(ReadAll(storage.OpenStream("__substg1.0_" + tag.ToString("X8")))).TrimEnd('\0');
+                        properties[id] = Encoding.Unicode.GetString(ReadAll(storage.OpenStream(Substream(tag)))).TrimEnd('\0');
                         break;
                     case 0x001E:
-                        properties[id] = Encoding.UTF8.GetString(ReadAll(storage.OpenStream("__substg1.0_" + tag.ToString("X8")))).TrimEnd('\0');
+                        properties[id] = Encoding.UTF8.GetString(ReadAll(storage.OpenStream(Substream(tag)))).TrimEnd('\0');
                         break;
                     case 0x0102:
-                        properties[id] = ReadAll(storage.OpenStream("__substg1.0_" + tag.ToString("X8")));
+                        properties[id] = ReadAll(storage.OpenStream(Substream(tag)));
                         break;
                     case 0x0003:
                         properties[id] = BitConverter.ToInt32(entries, at + 8);
@@ -197,6 +197,12 @@ namespace Aspose.Email.Mapi
                 }
             }
             return properties;
+        }
+
+        /// <summary>The stream of a variable-size property: its tag in hexadecimal.</summary>
+        private static string Substream(uint tag)
+        {
+            return "__substg1.0_" + tag.ToString("X8");
         }
 
         private static T Get<T>(Dictionary<ushort, object> properties, ushort id)
