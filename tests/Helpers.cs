@@ -96,6 +96,20 @@ namespace JalviNix.Tests
             return Dialogs.Close(Form.Search);
         }
 
+        /// <summary>Clicks Search and waits for the search it starts, if any; gives back the
+        /// windows it showed, closed.</summary>
+        public List<Form> ClickSearch()
+        {
+            return Dialogs.Close(() =>
+            {
+                Click("buttonSearch_Click");
+                while (Get<System.Threading.Thread>("searchThread").IsAlive)
+                {
+                    Application.DoEvents();
+                }
+            });
+        }
+
         public void Dispose() => Form.Dispose();
     }
 

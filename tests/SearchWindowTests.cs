@@ -55,7 +55,7 @@ namespace JalviNix.Tests
         }
 
         [Fact]
-        public void SearchAsksForAFolderAndForACriterionBeforeItStarts()
+        public void SearchAsksForAFolderAndForACriterionBeforeItStartsAndLooksAtTheTreeAgainEachTime()
         {
             using (Window window = new Window())
             {
@@ -68,6 +68,18 @@ namespace JalviNix.Tests
                 Assert.Equal("Please Select A Search Criteria!", Dialogs.Message(noCriterion.Single()));
                 Assert.Equal(ThreadState.Unstarted, window.Get<Thread>("searchThread").ThreadState);
                 Assert.Empty(window.Rows.Items);
+
+                // Searched twice with the tree untouched: the last root, the notebook, is unchecked.
+                window.Get<RadioButton>("radioButtonSubject").Checked = true;
+                window.Get<TextBox>("Subject").Text = "report";
+                Assert.Equal("1 Messages Found!", Dialogs.Message(window.ClickSearch().Single()));
+                window.Get<RadioButton>("hasAttachments").Checked = true;
+                Assert.Equal("2 Messages Found!", Dialogs.Message(window.ClickSearch().Single()));
+                Assert.Equal(new[] { "Quarterly report", "Site photos" }, window.Subjects);
+
+                window.Click("buttonNewSearch_Click");
+                window.Get<RadioButton>("hasAttachments").Checked = true;
+                Assert.Equal("Please Select A Location In The TreeView Shown In Left Pane To Search!", Dialogs.Message(window.ClickSearch().Single()));
             }
         }
 

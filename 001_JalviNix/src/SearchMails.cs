@@ -80,6 +80,13 @@ namespace JalviNix
             // The thread is kept in searchThread so that Stop and New Search can abort it.
             var thread = new Thread(this.Search);
             searchThread = thread;
+            // Search leaves Selected holding the last root's answer, so it is worked out afresh
+            // from every root here.
+            Selected = false;
+            foreach (TreeNode node in treeViewSearch.Nodes)
+            {
+                IsNodeSelected(node);
+            }
             if (Selected == true)
             {
                 buttonStop.Enabled = true;
