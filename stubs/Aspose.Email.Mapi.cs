@@ -113,22 +113,30 @@ namespace Aspose.Email.Mapi
             MessageClass = messageClass;
         }
 
+        private MapiMessageFlags flags;
+
         public string MessageClass { get; internal set; }
         public string Subject { get; set; }
         public string Body { get; set; }
-        public MapiMessageFlags Flags { get; internal set; }
+
+        /// <summary>The flags set, with the has-attachment flag as MAPI derives it: set while
+        /// there are attachments other than inline pictures.</summary>
+        public MapiMessageFlags Flags
+        {
+            get { return flags | (HasAttachments ? MapiMessageFlags.MSGFLAG_HASATTACH : 0); }
+            internal set { flags = value; }
+        }
         public MapiAttachmentCollection Attachments { get; } = new MapiAttachmentCollection();
 
         /// <summary>Adds the given flags to those already set.</summary>
         public void SetMessageFlags(MapiMessageFlags flags)
         {
-            Flags |= flags;
+            this.flags |= flags;
         }
 
         internal virtual MapiRecipientCollection Recipients => new MapiRecipientCollection();
 
-        /// <summary>Attachments other than inline pictures; MAPI derives the has-attachment
-        /// flag from them.</summary>
+        /// <summary>Attachments other than inline pictures.</summary>
         private bool HasAttachments => Attachments.Any(a => a.ContentId == null);
 
         /// <summary>Property id (MS-OXPROPS) and value; the value's type gives the property type.</summary>
@@ -139,7 +147,7 @@ namespace Aspose.Email.Mapi
                 [0x001A] = MessageClass,
                 [0x0037] = Subject,
                 [0x1000] = Body,
-                [0x0E07] = (int)(Flags | (HasAttachments ? MapiMessageFlags.MSGFLAG_HASATTACH : 0)),
+                [0x0E07] = (int)Flags,
                 [0x0E1B] = HasAttachments,
                 [0x0E04] = Recipients.Display(MapiRecipientType.MAPI_TO),
                 [0x0E03] = Recipients.Display(MapiRecipientType.MAPI_CC),
@@ -208,7 +216,7 @@ namespace Aspose.Email.Mapi
             {
                 message.Attachments.Add(new MapiAttachment { DisplayName = resource.ContentId, Content = resource.Content, ContentId = resource.ContentId, MimeTag = resource.MediaType });
             }
-            message.Flags = (mail.Attachments.Count > 0 ? MapiMessageFlags.MSGFLAG_HASATTACH : 0) | (mail.IsRead ? MapiMessageFlags.MSGFLAG_READ : 0);
+            message.Flags = mail.IsRead ? MapiMessageFlags.MSGFLAG_READ : 0;
             return message;
         }
 
