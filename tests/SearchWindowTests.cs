@@ -115,10 +115,13 @@ namespace JalviNix.Tests
                     Application.DoEvents();
                 }
                 int found = window.Results.Count;
+                // While it runs, Search can't start a second search over the same lists.
+                Assert.False(window.Get<Button>("buttonSearch").Enabled);
 
                 List<Form> shown = Dialogs.Close(() => window.Click("buttonStop_Click"));
 
                 Assert.True(search.Join(10000));
+                Assert.True(window.Get<Button>("buttonSearch").Enabled);
                 Assert.Equal(found + " Messages Found!", Dialogs.Message(shown.Single()));
                 Assert.InRange(window.Rows.Items.Count, 1, 39);
             }

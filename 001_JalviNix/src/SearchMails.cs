@@ -62,7 +62,7 @@ namespace JalviNix
                 // This index is also the position in searchResultList, following the rule kept by
                 // BuildList.
                 int index = mailList.Items.IndexOf(mailList.SelectedItems[0]);
-                if (index <= searchResultList.Count)
+                if (index < searchResultList.Count)
                 {
                     Mail showMail = new Mail(searchResultList[index]);
                     showMail.ShowDialog();
@@ -98,8 +98,9 @@ namespace JalviNix
                     buttonSearch.Enabled = true;
                     return;
                 }
+                // Search stays off until this search ends or is stopped, so that only one worker
+                // fills the rows and searchResultList.
                 thread.Start();
-                buttonSearch.Enabled = true;
             }
             else
             {
@@ -163,6 +164,7 @@ namespace JalviNix
                 this.Invoke((MethodInvoker)delegate ()
                 {
                     buttonStop.Enabled = false;
+                    buttonSearch.Enabled = true;
                 });                
             }
             catch (Exception)
@@ -432,6 +434,7 @@ namespace JalviNix
                 // count shown below includes them.
                 searchThread.Abort();
             }
+            buttonSearch.Enabled = true;
             if (searchResultList.Count > 0)
             {
                 MessageBox.Show(searchResultList.Count.ToString() + " Messages Found!", "Message", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -462,11 +465,15 @@ namespace JalviNix
             dateTimeBefore.ResetText();
             dateTimeAfter.ResetText();
             dateTimeOn.ResetText();
+            // Both lists are cleared together, so a row that a stopped search still adds maps to
+            // its own message.
             mailList.Items.Clear();
+            searchResultList.Clear();
             if (searchThread != null)
             {
                 searchThread.Abort();
             }
+            buttonSearch.Enabled = true;
             // Unchecking each root and its folders clears the subtree through AfterCheck. A root
             // that is already unchecked raises no AfterCheck, so its folders are unchecked here.
             foreach (TreeNode node in treeViewSearch.Nodes)
@@ -595,13 +602,13 @@ namespace JalviNix
                 ActivateNow _ActivateNow = new ActivateNow();
                 _ActivateNow.ShowDialog();
             }
-            else
+            else if (mailList.SelectedItems.Count > 0)
             {
                 // Maps the selected row to its message through the shared row index.
                 MapiMessage item = searchResultList[mailList.Items.IndexOf(mailList.SelectedItems[0])];
-                // ":" is not allowed in Windows file names, so it becomes "-". For example, "Re:
-                // Plan" becomes "Re- Plan".
-                saveFileDialog.FileName = item.Subject.Replace(":", "-");
+                // Characters not allowed in file names become "-". For example, "Re: Plan"
+                // becomes "Re- Plan". A message with no subject gets an empty name.
+                saveFileDialog.FileName = string.Join("-", (item.Subject ?? "").Replace(":", "-").Split(System.IO.Path.GetInvalidFileNameChars()));
                 saveFileDialog.Filter = ".msg|*.msg";
                 if (saveFileDialog.ShowDialog() == DialogResult.OK)
                 {
