@@ -130,10 +130,12 @@ namespace Aspose.Email.Mapi
             }
         }
 
+        /// <summary>Reads an MSG file from the stream's current position to its end.</summary>
         internal static MapiMessage Read(Stream stream)
         {
-            stream.Position = 0;
-            using (RootStorage root = RootStorage.Open(stream, StorageModeFlags.LeaveOpen))
+            MemoryStream file = new MemoryStream();
+            stream.CopyTo(file);
+            using (RootStorage root = RootStorage.Open(file))
             {
                 Dictionary<ushort, object> properties = ReadProperties(root, 32);
                 MapiMessage message = new MapiMessage

@@ -742,6 +742,7 @@ namespace NordeLix
             // The contact is written as MSG into memory and then read back as a message.
             MemoryStream msContact = new MemoryStream();
             ToContact.Save(msContact, Aspose.Email.Mapi.ContactSaveFormat.Msg);
+            msContact.Position = 0;
 
             return Aspose.Email.Mapi.MapiMessage.FromStream(msContact);
         }

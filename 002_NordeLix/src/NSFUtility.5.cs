@@ -226,6 +226,7 @@ namespace NordeLix
             // The appointment is saved as MSG and read back as a MapiMessage, so the sender
             // address can be set on the returned message.
             Calendar.Save(convertedAppt, Aspose.Email.Calendar.AppointmentSaveFormat.Msg);
+            convertedAppt.Position = 0;
             MapiMessage objmapimsg = MapiMessage.FromStream(convertedAppt);
             objmapimsg.SenderEmailAddress = from;
             return objmapimsg;

@@ -140,6 +140,7 @@ namespace NordeLix
             // MapiMessage rather than a MapiNote.
             MemoryStream ms = new MemoryStream();
             mapimessage.Save(ms, NoteSaveFormat.Msg);
+            ms.Position = 0;
             return MapiMessage.FromStream(ms);
 
         }
@@ -294,6 +295,7 @@ namespace NordeLix
             // Same memory round trip as for notes, returning the task as a general MapiMessage.
             MemoryStream ms = new MemoryStream();
             mapimessage.Save(ms, TaskSaveFormat.Msg);
+            ms.Position = 0;
             return MapiMessage.FromStream(ms);
 
         }
