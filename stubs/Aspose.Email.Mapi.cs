@@ -28,7 +28,7 @@ namespace Aspose.Email.Mapi
 
     public enum TaskSaveFormat { Msg }
 
-    public enum MapiTaskStatus { NotStarted, InProgress }
+    public enum MapiTaskStatus { NotStarted, InProgress, Completed }
 
     public class MapiRecipient
     {
@@ -241,7 +241,6 @@ namespace Aspose.Email.Mapi
             }
         }
 
-        /// <summary>Reads an MSG file from the start of the stream.</summary>
         public static MapiMessage FromStream(Stream stream)
         {
             return Msg.Read(stream);

@@ -77,10 +77,8 @@ namespace Aspose.Email
 
         internal byte[] Content { get; }
 
-        public static Attachment CreateAttachmentFromString(string content, string name)
-        {
-            return new Attachment(name, Encoding.UTF8.GetBytes(content));
-        }
+        /// <summary>Reads the stream now, from its current position.</summary>
+        public Attachment(Stream contentStream, string name) : this(name, new BinaryReader(contentStream).ReadBytes((int)(contentStream.Length - contentStream.Position))) { }
     }
 
     /// <summary>An inline resource such as a picture, referred to from the HTML body as

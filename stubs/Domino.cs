@@ -330,6 +330,17 @@ namespace Domino
             return children.FirstOrDefault();
         }
 
+        /// <summary>The next entity under the same parent, or null after the last.</summary>
+        public NotesMIMEEntity GetNextSibling()
+        {
+            if (parent == null)
+            {
+                return null;
+            }
+            int next = parent.children.IndexOf(this) + 1;
+            return next < parent.children.Count ? parent.children[next] : null;
+        }
+
         /// <summary>The next entity depth first: the first child, else the next sibling of this
         /// entity or of its nearest ancestor that has one.</summary>
         public NotesMIMEEntity GetNextEntity(SEARCH_PATH search)

@@ -27,6 +27,12 @@ namespace JalviNix.Tests
             Assert.Equal("report.txt", message.Attachments.Single().DisplayName);
             Assert.StartsWith("Quarterly report\nRevenue: 120", Text(message.Attachments[0]));
             Assert.Equal(MapiMessageFlags.MSGFLAG_READ | MapiMessageFlags.MSGFLAG_HASATTACH, message.Flags);
+
+            // A file name out of ASCII is kept as it is.
+            MapiMessage cafe = Samples.Utility().ToMapiMessage(Samples.Document(
+                "<item name='Body'><mime>Subject: Menu\r\nContent-Type: text/plain\r\n\r\nSee the menu.</mime></item>"
+                + "<item name='$FILE'><object><file name='café.txt'><filedata>eA==</filedata></file></object></item>"));
+            Assert.Equal("café.txt", cafe.Attachments.Single().DisplayName);
         }
 
         [Fact]
@@ -56,7 +62,10 @@ namespace JalviNix.Tests
                 + "<item name='SendTo'><text>ann@example.com</text></item>"
                 + "<item name='PostedDate'><datetime>20260115T100000,00</datetime></item>"
                 + "<item name='$File'><object><file name='../outside.txt'><filedata>" + outside + "</filedata></file>"
-                + "<file name='inside.txt'><filedata>" + outside + "</filedata></file></object></item>"));
+                + "<file name='inside.txt'><filedata>" + outside + "</filedata></file></object></item>"
+                + "<item name='Subject'><text>Links</text></item>"
+                + "<item name='Body'><richtext><font>See <urllink><link href='notes://db/doc' targets='NotesDocument'/>the plan</urllink>"
+                + " and <attachment>a part with no title</attachment></font></richtext></item>"));
 
             // With no INetFrom, the From text loses CN= and has /O= made a dot, and no @ is put in.
             Assert.Equal("Carol White/OU=Sales.Example", message.SenderEmailAddress);
@@ -64,6 +73,10 @@ namespace JalviNix.Tests
             Assert.Equal(new DateTime(2026, 1, 15, 10, 0, 0), message.DeliveryTime);
             // A name that resolves outside the temp folder is skipped.
             Assert.Equal("inside.txt", message.Attachments.Single().DisplayName);
+            // An attachment element with no title costs the mail nothing, and a Notes link keeps
+            // its target and label.
+            Assert.Equal("Links", message.Subject);
+            Assert.Contains("<a href=\"notes://db/doc\">(Notes Document)the plan</a>", message.BodyHtml);
         }
 
         [Fact]
@@ -82,6 +95,8 @@ namespace JalviNix.Tests
             Assert.Equal("IPM.Contact", message.MessageClass);
             Assert.Equal("Frank Miller", message.Subject);
             Assert.Equal("Frank Miller, Miller & Sons\n", Text(message.Attachments.Single()));
+            // Without a salutation the display name is still read.
+            Assert.Equal("Gus Green", Samples.Utility().ToMapiContact(Samples.Document("<item name='DisplayName'><text>Gus Green</text></item>")).Subject);
         }
 
         [Fact]
@@ -95,6 +110,11 @@ namespace JalviNix.Tests
             Assert.Equal("Room 4", calendar.Location);
             Assert.Equal(new DateTime(2026, 3, 10, 10, 0, 0).ToUniversalTime(), calendar.StartDate);
             Assert.Equal("agenda.txt", calendar.Attachments.Single().DisplayName);
+            // The organizer "CN=Ann Smith/O=Example" is written as an address.
+            MemoryStream saved = new MemoryStream();
+            calendar.Save(saved, Aspose.Email.Calendar.AppointmentSaveFormat.Msg);
+            saved.Position = 0;
+            Assert.Equal("Ann Smith@Example", MapiMessage.FromStream(saved).SenderEmailAddress);
             Assert.Equal("MEETING REQ", message.MessageClass);
             Assert.Equal("Project kickoff", message.Subject);
             Assert.Equal("Ann Smith@Example", message.SenderEmailAddress);
@@ -129,7 +149,9 @@ namespace JalviNix.Tests
                 + "<item name='" + name("7") + "'><text>" + name("8") + "</text></item>"
                 + "<item name='" + name("6") + "'>" + string.Format(dates, "09") + "</item>"
                 + "<item name='" + name("4") + "'>" + string.Format(dates, "09") + "</item>"
-                + "<item name='" + name("5") + "'>" + string.Format(dates, "10") + "</item>");
+                + "<item name='" + name("5") + "'>" + string.Format(dates, "10") + "</item>"
+                + "<item name='$BusyTimeType'><text>8</text></item><item name='Categories'><textlist><text>Team</text><text>Weekly</text></textlist></item>"
+                + "<item name='StartDateTime'>" + string.Format(dates, "09") + "</item><item name='EndDateTime'>" + string.Format(dates, "10") + "</item>");
 
             MapiCalendar first = utility.ToCalendar(entry);
             MapiCalendar second = utility.ToCalendar(entry);
@@ -139,6 +161,14 @@ namespace JalviNix.Tests
             Assert.Equal(new DateTime(2026, 3, 9, 9, 0, 0).ToUniversalTime(), second.StartDate);
             Assert.Equal(new DateTime(2026, 3, 9, 10, 0, 0).ToUniversalTime(), second.EndDate);
             Assert.StartsWith("Weekly", first.Subject);
+
+            // The calendar item takes the raw first start, whose list text does not parse as one
+            // date, and moves each later document of the series on by a day.
+            MapiCalendar firstItem = utility.ToMapiCalendarItem(entry);
+            MapiCalendar secondItem = utility.ToMapiCalendarItem(entry);
+            Assert.Equal(new DateTime(2026, 3, 2, 9, 0, 0), firstItem.StartDate);
+            Assert.Equal(new DateTime(2026, 3, 3, 10, 0, 0), secondItem.EndDate);
+            Assert.Equal(new[] { "Team", "Weekly" }, firstItem.Categories);
         }
 
         [Fact]
@@ -149,7 +179,7 @@ namespace JalviNix.Tests
 
             Assert.Equal("Ideas for the new office", note.Subject);
             Assert.Equal("More light, fewer meetings.", note.Body);
-            Assert.Equal("Ideas", note.Categories[1]);
+            Assert.Equal(new[] { "Ideas" }, note.Categories);
             Assert.Equal(new DateTime(2026, 3, 1, 8, 0, 0).ToUniversalTime(), note.CreationDate);
             Assert.Equal("IPM.StickyNote", message.MessageClass);
             Assert.Equal("Ideas for the new office", message.Subject);
@@ -177,6 +207,8 @@ namespace JalviNix.Tests
             Assert.Equal(new DateTime(2026, 3, 2, 9, 0, 0).ToUniversalTime(), exchangeTask.StartDate);
             Assert.Equal(ExchangeTaskStatus.NotStarted, exchangeTask.Status);
             Assert.Equal("report.txt", exchangeTask.Attachments.Single().Name);
+            Assert.StartsWith("Quarterly report\nRevenue: 120", Encoding.UTF8.GetString(exchangeTask.Attachments[0].Content));
+            Assert.Equal(MapiTaskStatus.Completed, Samples.Utility().ToMapiTaskItem(Samples.Document("<item name='TaskComplete'><text>1</text></item>")).Status);
         }
     }
 }

@@ -15,8 +15,8 @@ namespace NordeLix
     {
         /// <summary>
         /// Turns one stored mail document into a MapiMessage. Every stage has its own empty catch,
-        /// so a stage that fails only leaves its field unset. If anything fails before the
-        /// MailMessage is converted, the caller gets the blank MapiMessage created here.
+        /// so a stage that fails only leaves its field unset. Anything else that fails before the
+        /// MailMessage is converted is thrown to the caller.
         /// </summary>
         private MapiMessage ToMapiMessageCustom(NotesDocument _doc)
         {
@@ -52,7 +52,9 @@ namespace NordeLix
                     
                     foreach (XmlNode Local_child in Local_xmldoc.GetElementsByTagName("richtext"))
                     {
-                        foreach (XmlNode Local_innerChild in Local_child.ChildNodes)
+                        // A copy of the children is walked, since removing a par would end a walk
+                        // over the live list.
+                        foreach (XmlNode Local_innerChild in Local_child.ChildNodes.Cast<XmlNode>().ToList())
                         {                            
                             if (Local_innerChild.Name == "par")
                             {
@@ -142,29 +144,27 @@ namespace NordeLix
                                     switch (target)
                                     {
                                         case "Function":
-                                            // Assigning InnerXml parses the string as XML. If that
-                                            // parse throws, as it does for an anchor left open,
-                                            // the per-link catch skips the link, which has lost
-                                            // its children by then.
+                                            // Assigning InnerXml parses the string as XML, so each
+                                            // target closes the anchor it opens.
                                             _node.InnerXml = Local_hLink + "(Function)" + _node.InnerXml + "</a>. " ;
                                             break;
                                         case "NotesFragment":
-                                            _node.InnerXml = Local_hLink + "(Notes Fragment)" + _node.InnerXml +". ";
+                                            _node.InnerXml = Local_hLink + "(Notes Fragment)" + _node.InnerXml + "</a>. ";
                                             break;
                                         case "NotesView":
-                                            _node.InnerXml = Local_hLink + "(Notes View)" + _node.InnerXml +" ";
+                                            _node.InnerXml = Local_hLink + "(Notes View)" + _node.InnerXml + "</a> ";
                                             break;
                                         case "NotesDatabase":
-                                            _node.InnerXml = Local_hLink + "(Notes Database)" + _node.InnerXml + ". ";
+                                            _node.InnerXml = Local_hLink + "(Notes Database)" + _node.InnerXml + "</a>. ";
                                             break;
                                         case "NotesDocument":
-                                            _node.InnerXml = Local_hLink + "(Notes Document)" + _node.InnerXml +" ";
+                                            _node.InnerXml = Local_hLink + "(Notes Document)" + _node.InnerXml + "</a> ";
                                             break;
                                         case "Element":
-                                            _node.InnerXml = Local_hLink + "(Element)" +_node.InnerXml + ". ";
+                                            _node.InnerXml = Local_hLink + "(Element)" +_node.InnerXml + "</a>. ";
                                             break;
                                         case "NotesLink":
-                                            _node.InnerXml = Local_hLink + "(Notes Link)" + _node.InnerXml + " ";
+                                            _node.InnerXml = Local_hLink + "(Notes Link)" + _node.InnerXml + "</a> ";
                                             break;
                                         default: break;
                                     }
@@ -225,7 +225,7 @@ namespace NordeLix
                         {
                             // Only attachment elements titled "Form" contribute to the resource
                             // list built below.
-                            if (_node.Attributes.GetNamedItem("title").InnerText == "Form")
+                            if (_node.Attributes.GetNamedItem("title")?.InnerText == "Form")
                             {
                                 Local_data = Local_data + htmlDecode(_node.FirstChild.InnerXml + "</a>");
                             }
@@ -604,7 +604,7 @@ namespace NordeLix
                         }
                         catch (Exception)
                         {
-                            Local_mapimsg.DeliveryTime = Convert.ToDateTime(DisplayString(_doc.GetItemValue("DeliveredDate")));
+                            Local_mapimsg.DeliveryTime = Convert.ToDateTime(DisplayString(_doc.GetItemValue("PostedDate")));
                         }
                         try
                         {
@@ -619,10 +619,11 @@ namespace NordeLix
                 }
                 catch (Exception)
                 {
+                    // A failure outside the stages' own catches is passed on to the caller, instead
+                    // of returning the empty MapiMessage created at the start.
+                    throw;
                 } 
             }            
-            // If the outer try failed before the conversion above, the returned MapiMessage is the
-            // empty one created at the start.
             return Local_mapimsg;
         }
 

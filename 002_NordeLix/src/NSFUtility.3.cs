@@ -94,18 +94,17 @@ namespace NordeLix
                         BoldStr = string.Empty;
                         ItalicStr = string.Empty;
                         TextStr = string.Empty;
-                        // A missing BOLD attribute defaults to "true", which then reaches the
-                        // numeric check below.
-                        BoldStr = (AttachElement.Attributes.GetNamedItem("BOLD") != null) ? AttachElement.Attributes.GetNamedItem("BOLD").Value : "true";
+                        // A missing BOLD attribute leaves BoldStr empty, so no weight is written.
+                        BoldStr = (AttachElement.Attributes.GetNamedItem("BOLD") != null) ? AttachElement.Attributes.GetNamedItem("BOLD").Value : string.Empty;
                         // An ITALIC value of "Italic" maps to "true". Any other present value is
                         // copied as is, and an absent attribute gives "false". ItalicStr is
                         // therefore never empty here.
                         ItalicStr = ((AttachElement.Attributes.GetNamedItem("ITALIC") != null) ? ((AttachElement.Attributes.GetNamedItem("ITALIC").Value == "Italic") ? "true" : AttachElement.Attributes.GetNamedItem("ITALIC").Value) : "false");
                         if (BoldStr != string.Empty)
                         {
-                            // Convert.ToInt32 throws on non-numeric text such as the "true"
-                            // default, and the catch around the field then abandons the rest of
-                            // this field's output, though text already appended stays.
+                            // Convert.ToInt32 throws on non-numeric text, and the catch around the
+                            // field then abandons the rest of this field's output, though text
+                            // already appended stays.
                             if (Convert.ToInt32(BoldStr) > 1)
                                 TextStr = TextStr + "font-weight:" + BoldStr + ";";
                         }
@@ -113,7 +112,7 @@ namespace NordeLix
                         {
                             TextStr = TextStr + "font-style:" + ItalicStr + ";";
                         }
-                        OutPutStr += "<span style=" + TextStr + ">";
+                        OutPutStr += "<span style=\"" + TextStr + "\">";
                         XmlNodeList LeafNodes = AttachElement.ChildNodes;
                         for (int LeafCount = 0; LeafCount < LeafNodes.Count; LeafCount++)
                         {
@@ -128,8 +127,8 @@ namespace NordeLix
                             {
                                 XmlNode TextListItem = LeafNode.Attributes.GetNamedItem("SzUIPrefix");
                                 TextListItemString = (TextListItem != null) ? TextListItem.Value : "Attachment" + ".txt";
-                                BoldStr = (LeafNode.Attributes.GetNamedItem("BOLD") != null) ? LeafNode.Attributes.GetNamedItem("BOLD").Value : "true";
-                                SizeOfStr = (LeafNode.Attributes.GetNamedItem("SIZE") != null) ? LeafNode.Attributes.GetNamedItem("SIZE").Value : "true";
+                                BoldStr = (LeafNode.Attributes.GetNamedItem("BOLD") != null) ? LeafNode.Attributes.GetNamedItem("BOLD").Value : string.Empty;
+                                SizeOfStr = (LeafNode.Attributes.GetNamedItem("SIZE") != null) ? LeafNode.Attributes.GetNamedItem("SIZE").Value : string.Empty;
                                 ItalicStr = ((LeafNode.Attributes.GetNamedItem("ITALIC") != null) ? ((LeafNode.Attributes.GetNamedItem("ITALIC").Value == "Italic") ? "true" : LeafNode.Attributes.GetNamedItem("ITALIC").Value) : "false");
                                 // The prefix or file name is written straight into the style text
                                 // after the underline rule.
@@ -152,15 +151,14 @@ namespace NordeLix
                                     if (Convert.ToInt32(SizeOfStr) > 1)
                                         TextStr = TextStr + "font-size:" + SizeOfStr + ";";
                                 }
-                                // The style value is not quoted. With spaces, such as
-                                // "text-decoration: underline;", an HTML reader splits the
-                                // attribute at the first space.
-                                OutPutStr += "<span style=" + TextStr + ">";
+                                // The style value is quoted, since it holds spaces such as
+                                // "text-decoration: underline;".
+                                OutPutStr += "<span style=\"" + TextStr + "\">";
                                 // This recurses into ReadElement on the lswrap node, so any text,
                                 // par and attachmentinfo children inside it are flattened into
                                 // this span.
                                 OutPutStr += "<span>" + ReadElement(LeafNode);
-                                OutPutStr += "</span>";
+                                OutPutStr += "</span></span>";
                             }
                         }
                         OutPutStr += "</span>\r\n";
@@ -460,10 +458,10 @@ namespace NordeLix
             catch (Exception ex) { }
             try
             {
-                // These three share one try block, so a missing Salutation also skips the nickname
-                // and display name.
-                ToContact.NameInfo.DisplayNamePrefix = Mail.GetFirstItem("Salutation").Text;
-                ToContact.NameInfo.Nickname = Mail.GetFirstItem("FirstName").Text;
+                // These three share one try block, so a missing Salutation or FirstName is left
+                // unset and the display name is still read.
+                ToContact.NameInfo.DisplayNamePrefix = Mail.GetFirstItem("Salutation")?.Text;
+                ToContact.NameInfo.Nickname = Mail.GetFirstItem("FirstName")?.Text;
                 ToContact.NameInfo.DisplayName = Mail.GetFirstItem("DisplayName").Text;
             }
             catch (Exception ex) { }

@@ -45,7 +45,7 @@ namespace NordeLix
             {
                 // Distinguished names lose their CN= and /O= tags and the remaining slash becomes
                 // @, e.g. "CN=Ann/O=Org" becomes "Ann@Org".
-                OrganizerName = OrganizerName.Replace("CN=", string.Empty).Replace("/O=", string.Empty).Replace("/", "@");
+                OrganizerName = OrganizerName.Replace("CN=", string.Empty).Replace("/O=", "@").Replace("/", "@");
             }
             // Plain names with no CN= still have any slash turned into @.
             OrganizerName = OrganizerName.Replace('/', '@');
@@ -99,7 +99,7 @@ namespace NordeLix
             catch (Exception) { }
             try { Calendar.Uid = (string)Mail.GetItemValue("ApptUNID")[0]; }
             catch (Exception) { }
-            try { Calendar.Categories = (string[])Mail.GetItemValue("Categories"); }
+            try { Calendar.Categories = Array.ConvertAll((object[])Mail.GetItemValue("Categories"), Convert.ToString); }
             catch (Exception) { }
             try { Calendar.Body = Mail.GetFirstItem("Body").Text; }
             catch (Exception) { }
@@ -111,7 +111,7 @@ namespace NordeLix
             // Text dates are taken as local time and converted to UTC; the fallback below assigns
             // unconverted values.
             try { Calendar.StartDate = Convert.ToDateTime(Mail.GetFirstItem("StartDateTime").Text).ToUniversalTime(); }
-            catch (Exception) { }
+            catch (Exception) { Calendar.StartDate = default(DateTime); }
             try
             {
                 Calendar.EndDate = Convert.ToDateTime(Mail.GetFirstItem("EndDateTime").Text).ToUniversalTime();
@@ -120,9 +120,9 @@ namespace NordeLix
                 Calendar.SetMessageFlags(MapiMessageFlags.MSGFLAG_EVERREAD);
             }
             catch (Exception) { }
-            // Runs only when neither date text parsed, so StartDate kept its default; the raw item
-            // values are then read without a catch, so a missing date item throws out of the
-            // method.
+            // Runs only when the start date text did not parse, so StartDate was reset to its
+            // default; the raw item values are then read without a catch, so a missing date item
+            // throws out of the method.
             if (Calendar.StartDate == default(DateTime))
             {
                 string strStartSubject = string.Empty;

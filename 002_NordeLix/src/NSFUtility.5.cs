@@ -109,7 +109,7 @@ namespace NordeLix
             //Set Category list from mail's "Categories" item
             try
             {
-                Calendar.Categories = (string[])Mail.GetItemValue("Categories");
+                Calendar.Categories = Array.ConvertAll((object[])Mail.GetItemValue("Categories"), Convert.ToString);
             }
             catch (Exception ex)
             { }
@@ -141,12 +141,14 @@ namespace NordeLix
             //Set Start Time
             try
             {
-                // Dates are converted to UTC. A parse failure leaves the default value, which the
+                // Dates are converted to UTC. A parse failure resets the default value, which the
                 // fallback below checks for.
                 Calendar.StartDate = Convert.ToDateTime(Convert.ToString(Mail.GetFirstItem("StartDateTime").Text)).ToUniversalTime();
             }
             catch (Exception ex)
-            { }
+            {
+                Calendar.StartDate = default(DateTime);
+            }
 
             //Set End Time
             try

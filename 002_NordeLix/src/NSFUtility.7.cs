@@ -49,9 +49,8 @@ namespace NordeLix
                 }
                 if (item.Name == "Categories")
                 {
-                    // Only the first element of the converted value is kept, and it is stored at
-                    // category index 1.
-                    mapimessage.Categories[1] = DisplayString(item.Values);
+                    // Only the first element of the converted value is kept, as the first category.
+                    mapimessage.Categories[0] = DisplayString(item.Values);
                 }
 
             }
@@ -111,7 +110,7 @@ namespace NordeLix
                 }
                 if (item.Name == "Categories")
                 {
-                    mapimessage.Categories[1] = DisplayString(item.Values);
+                    mapimessage.Categories[0] = DisplayString(item.Values);
                 }
             }
             if (Mail.HasEmbedded)
@@ -173,11 +172,12 @@ namespace NordeLix
                 {
                     mapimessage.DueDate = Convert.ToDateTime(item.Text).ToUniversalTime();
                 }
-                // Any TaskComplete item sets the status to InProgress whatever its text says.
+                // A TaskComplete item of "1" marks the task completed; any other value leaves it in
+                // progress.
                 if (item.Name == "TaskComplete")
                 {
                     string val = item.Text;
-                    mapimessage.Status = MapiTaskStatus.InProgress;
+                    mapimessage.Status = val == "1" ? MapiTaskStatus.Completed : MapiTaskStatus.InProgress;
 
 
                 }
@@ -252,7 +252,7 @@ namespace NordeLix
                 if (item.Name == "TaskComplete")
                 {
                     string val = item.Text;
-                    mapimessage.Status = MapiTaskStatus.InProgress;
+                    mapimessage.Status = val == "1" ? MapiTaskStatus.Completed : MapiTaskStatus.InProgress;
 
 
                 }
@@ -331,7 +331,7 @@ namespace NordeLix
                 if (item.Name == "TaskComplete")
                 {
                     string val = item.Text;
-                    mapimessage.Status = MapiTaskStatus.InProgress;
+                    mapimessage.Status = val == "1" ? MapiTaskStatus.Completed : MapiTaskStatus.InProgress;
 
 
                 }
@@ -387,9 +387,8 @@ namespace NordeLix
             };
             foreach (MapiAttachment attachment in mapimessage.Attachments)
             {
-                // Each attachment is rebuilt from the string form of its content, under its
-                // display name.
-                eTask.Attachments.Add(Aspose.Email.Attachment.CreateAttachmentFromString(attachment.Content.ToString(), attachment.DisplayName));
+                // Each attachment is rebuilt from its content, under its display name.
+                eTask.Attachments.Add(new Aspose.Email.Attachment(new MemoryStream(attachment.Content), attachment.DisplayName));
             }
             return eTask;
         }

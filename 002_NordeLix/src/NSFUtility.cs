@@ -38,18 +38,21 @@ namespace NordeLix
             // Initialize the source encoding.
             Encoding sourceEncoding = Encoding.GetEncoding(encoding);
 
-            byte[] messageData = new byte[2];
+            byte[] messageData;
             // Check if message header is still encoded
-            Regex reg1 = new Regex(@"=[a-fA-F0-9]{2}=[a-fA-F0-9]{2}");
+            Regex reg1 = new Regex(@"(=[a-fA-F0-9]{2})+");
             string[] strMatch;
-            // Each match is a pair of encoded bytes decoded together in the source encoding, so a
-            // two-byte character like "=C3=A9" in UTF-8 becomes one character. Replace swaps every
-            // copy of that pair at once.
+            // Each match is a run of encoded bytes decoded together in the source encoding, so a
+            // single byte like "=F6" in ISO-8859-1 and a two-byte character like "=C3=A9" in UTF-8
+            // each become one character. Replace swaps every copy of that run at once.
             for (Match m = reg1.Match(source); m.Success; m = m.NextMatch())
             {
-                strMatch = m.Value.Split(new char[] { '=' });
-                messageData[0] = (byte)Convert.ToInt32(strMatch[1], 16);
-                messageData[1] = (byte)Convert.ToInt32(strMatch[2], 16);
+                strMatch = m.Value.Split(new char[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
+                messageData = new byte[strMatch.Length];
+                for (int i = 0; i < strMatch.Length; i++)
+                {
+                    messageData[i] = (byte)Convert.ToInt32(strMatch[i], 16);
+                }
 
                 string decoded = sourceEncoding.GetString(messageData);
                 // Replace the encoded string with the decoded one.
@@ -60,13 +63,14 @@ namespace NordeLix
             source = source.Replace("=\r\n", "");
             // Specify regex to find all encoded string patterns such as: =?ISO-8859-1?Q?M=F6nch?= 
             Regex reg2 = new Regex(@"=\?[a-zA-Z0-9-]+\?.\?");
-            // This strips encoded-word prefixes such as "=?ISO-8859-1?Q?" and leaves the text that
-            // follows them.
+            // This strips encoded-word prefixes such as "=?ISO-8859-1?Q?" and the "?=" that ends
+            // each encoded word, and leaves the text between them.
             for (Match m = reg2.Match(source); m.Success; m = m.NextMatch())
             {
                 //Replace the value with empty string.
                 source = source.Replace(m.Value, string.Empty);
             }
+            source = source.Replace("?=", string.Empty);
 
             return source;
         }
@@ -117,8 +121,13 @@ namespace NordeLix
 
                     // Reduce the main text string
                     iPos = mimeText.IndexOf('>') + 5;
-                    // A block's content ends where its own Content-Type line appears again.
+                    // A block's content ends where its own Content-Type line appears again, or at
+                    // the end of the text for the last block.
                     iLength = mimeText.IndexOf(strContentType);
+                    if (iLength < 0)
+                    {
+                        iLength = mimeText.Length;
+                    }
                     string strContent = mimeText.Substring(iPos, iLength - iPos);
                     mimeText = mimeText.Substring(iPos);
 
@@ -263,11 +272,11 @@ namespace NordeLix
                         return ToMapiMessageCustom(Mail);
                     }
 
-                    // This walks the Body entity tree depth-first, starting from the root.
+                    // The root entity writes the whole Body tree, and it has no siblings.
                     while (mimeEntity != null)
                     {
                         ParseMIMEMessage(sw, mimeEntity);
-                        mimeEntity = mimeEntity.GetNextEntity(SEARCH_PATH.SEARCH_DEPTH); //It is item
+                        mimeEntity = mimeEntity.GetNextSibling(); //It is item
                     }
 
                     // The stream is rewound so the message is loaded from the start of what was
@@ -314,11 +323,11 @@ namespace NordeLix
                                         try
                                         {
                                             NotesEmbeddedObject notesAttachment = Mail.GetAttachment(ocBody[j].ToString());
-                                            // Only the file name part of the converted name is
+                                            // Only the file name part of the attachment name is
                                             // used, under the temp folder. Two attachments with
                                             // the same name go to the same path, and the later
                                             // extract overwrites the earlier one.
-                                            fileName = Path.GetTempPath() + Path.GetFileName(ConverttoUTF8(notesAttachment.Name, "iso-8859-1"));
+                                            fileName = Path.GetTempPath() + Path.GetFileName(notesAttachment.Name);
                                             notesAttachment.ExtractFile(fileName);
 
                                             // Add the attachment to the current message object
