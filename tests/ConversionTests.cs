@@ -77,6 +77,10 @@ namespace JalviNix.Tests
             // its target and label.
             Assert.Equal("Links", message.Subject);
             Assert.Contains("<a href=\"notes://db/doc\">(Notes Document)the plan</a>", message.BodyHtml);
+            // The last MIME block of a form attachment is read to the end of its text.
+            MapiMessage form = Samples.Utility().ToMapiMessage(Samples.Document("<item name='Body'><richtext><font><attachment title='Form'><a>Content-Type: image/gif&#13;&#10;"
+                + "Content-Disposition: inline; file-name=gif&#13;&#10;Encoding-Type: base64 &lt;P1&gt;&#13;&#10;&#13;&#10;eA==&#13;&#10;&#13;&#10;</a></attachment></font></richtext></item>"));
+            Assert.Equal("x", Text(form.Attachments.Single()));
         }
 
         [Fact]
