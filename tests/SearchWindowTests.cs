@@ -102,7 +102,7 @@ namespace JalviNix.Tests
         {
             // Mails without files: a search aborted while it opens a file leaves that file in use.
             string mail = "<item name='SendTo'><text>ann@example.com</text></item><item name='Subject'><text>Hello</text></item>";
-            using (Window window = new Window(Samples.Database(Enumerable.Repeat(mail, 40).ToArray())))
+            using (Window window = new Window(Samples.Database(Enumerable.Repeat(mail, 200).ToArray())))
             {
                 window.Get<TreeView>("treeViewSearch").Nodes[0].Nodes["Test"].Checked = true;
                 window.Get<TextBox>("TO").Text = "ann";
@@ -123,7 +123,7 @@ namespace JalviNix.Tests
                 Assert.True(search.Join(10000));
                 Assert.True(window.Get<Button>("buttonSearch").Enabled);
                 Assert.Equal(found + " Messages Found!", Dialogs.Message(shown.Single()));
-                Assert.InRange(window.Rows.Items.Count, 1, 39);
+                Assert.InRange(window.Rows.Items.Count, 1, 199);
             }
         }
 
