@@ -171,7 +171,7 @@ namespace JalviNix.Tests
                 Assert.IsType<ActivateNow>(shown.Single());
                 // Behind the licence check: the selected row's message, saved as MSG.
                 MapiMessage item = window.Results[window.Rows.Items.IndexOf(window.Rows.SelectedItems[0])];
-                string path = Path.Combine(Path.GetTempPath(), item.Subject.Replace(":", "-") + ".msg");
+                string path = Path.Combine(Path.GetTempPath(), ExportSelected.FileName(item) + ".msg");
                 item.Save(path);
                 MapiMessage saved = MapiMessage.FromStream(new MemoryStream(File.ReadAllBytes(path)));
                 Assert.Equal("Site photos", saved.Subject);

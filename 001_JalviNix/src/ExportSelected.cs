@@ -49,15 +49,25 @@ namespace JalviNix
         }
 
         /// <summary>
-        /// Saves each message in the folder, named from its subject with ":" made "-" as Save As
-        /// MSG does. A name already taken gets " (2)", " (3)" and so on, so two messages with one
-        /// subject do not overwrite each other. Returns how many files were written.
+        /// The file name, without extension, that Save As MSG and Export give a message: its
+        /// subject with characters not allowed in file names made "-". For example, "Re: Plan"
+        /// becomes "Re- Plan". A message with no subject gets an empty name.
+        /// </summary>
+        internal static string FileName(MapiMessage message)
+        {
+            return string.Join("-", (message.Subject ?? "").Replace(":", "-").Split(Path.GetInvalidFileNameChars()));
+        }
+
+        /// <summary>
+        /// Saves each message in the folder, named by FileName. A name already taken gets " (2)",
+        /// " (3)" and so on, so two messages with one subject do not overwrite each other. Returns
+        /// how many files were written.
         /// </summary>
         internal int ExportTo(string folder)
         {
             foreach (MapiMessage message in messages)
             {
-                string name = (message.Subject ?? "").Replace(":", "-");
+                string name = FileName(message);
                 string path = Path.Combine(folder, name + ".msg");
                 for (int n = 2; File.Exists(path); n++)
                 {

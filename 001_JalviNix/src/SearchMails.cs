@@ -606,9 +606,8 @@ namespace JalviNix
             {
                 // Maps the selected row to its message through the shared row index.
                 MapiMessage item = searchResultList[mailList.Items.IndexOf(mailList.SelectedItems[0])];
-                // Characters not allowed in file names become "-". For example, "Re: Plan"
-                // becomes "Re- Plan". A message with no subject gets an empty name.
-                saveFileDialog.FileName = string.Join("-", (item.Subject ?? "").Replace(":", "-").Split(System.IO.Path.GetInvalidFileNameChars()));
+                // Export names its files the same way.
+                saveFileDialog.FileName = ExportSelected.FileName(item);
                 saveFileDialog.Filter = ".msg|*.msg";
                 if (saveFileDialog.ShowDialog() == DialogResult.OK)
                 {
