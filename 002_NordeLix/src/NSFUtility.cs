@@ -74,21 +74,6 @@ namespace NordeLix
 
             return source;
         }
-        /// <summary>
-        /// Reinterpret the UTF-8 bytes of a string in the given encoding.
-        /// </summary>
-        /// <param name="source">source string</param>
-        /// <param name="encoding">encoding name</param>
-        /// <returns>converted string</returns>
-        private string ConverttoUTF8(string source, string encoding)
-        {
-            // The string's UTF-8 bytes are read as if they were in the given encoding. For
-            // example, "é" becomes the bytes C3 A9, and in iso-8859-1 those give two characters.
-            byte[] messageData = UTF8Encoding.UTF8.GetBytes(source);
-            byte[] encodedData = Encoding.Convert(Encoding.GetEncoding(encoding), Encoding.Unicode, messageData);
-
-            return Encoding.Unicode.GetString(encodedData);
-        }
 
         /// <summary>
         /// This pulls the file name, the cid and the content out of each Content-Type block. Any
