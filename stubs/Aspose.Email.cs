@@ -78,7 +78,7 @@ namespace Aspose.Email
         internal byte[] Content { get; }
 
         /// <summary>Reads the stream now, from its current position.</summary>
-        public Attachment(Stream contentStream, string name) : this(name, new BinaryReader(contentStream).ReadBytes((int)(contentStream.Length - contentStream.Position))) { }
+        public Attachment(Stream contentStream, string name) : this(name, Mapi.Msg.ReadToEnd(contentStream)) { }
     }
 
     /// <summary>An inline resource such as a picture, referred to from the HTML body as
@@ -87,11 +87,7 @@ namespace Aspose.Email
     {
         public LinkedResource(Stream stream, string mediaType)
         {
-            using (MemoryStream content = new MemoryStream())
-            {
-                stream.CopyTo(content);
-                Content = content.ToArray();
-            }
+            Content = Mapi.Msg.ReadToEnd(stream);
             MediaType = mediaType;
         }
 

@@ -349,12 +349,12 @@ namespace Domino
             {
                 return children[0];
             }
-            for (NotesMIMEEntity e = this; e.parent != null; e = e.parent)
+            for (NotesMIMEEntity e = this; e != null; e = e.parent)
             {
-                int next = e.parent.children.IndexOf(e) + 1;
-                if (next < e.parent.children.Count)
+                NotesMIMEEntity sibling = e.GetNextSibling();
+                if (sibling != null)
                 {
-                    return e.parent.children[next];
+                    return sibling;
                 }
             }
             return null;

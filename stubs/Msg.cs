@@ -133,9 +133,7 @@ namespace Aspose.Email.Mapi
         /// <summary>Reads an MSG file from the stream's current position to its end.</summary>
         internal static MapiMessage Read(Stream stream)
         {
-            MemoryStream file = new MemoryStream();
-            stream.CopyTo(file);
-            using (RootStorage root = RootStorage.Open(file))
+            using (RootStorage root = RootStorage.Open(new MemoryStream(ReadToEnd(stream))))
             {
                 Dictionary<ushort, object> properties = ReadProperties(root, 32);
                 MapiMessage message = new MapiMessage
@@ -215,6 +213,14 @@ namespace Aspose.Email.Mapi
         private static byte[] ReadAll(CfbStream stream)
         {
             using (stream)
+            {
+                return ReadToEnd(stream);
+            }
+        }
+
+        /// <summary>The bytes from the stream's position to its end.</summary>
+        internal static byte[] ReadToEnd(Stream stream)
+        {
             using (MemoryStream buffer = new MemoryStream())
             {
                 stream.CopyTo(buffer);
