@@ -25,7 +25,7 @@ namespace JalviNix
         /// These are the characters trimmed from the end of node text before it goes into
         /// CheckedNodeList.
         /// </summary>
-        char[] c = { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9', '(', ')',' ' };
+        char[] trimChars = { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9', '(', ')',' ' };
         Thread searchThread;
 
         public bool Demo { get; set; }
@@ -78,8 +78,7 @@ namespace JalviNix
         {
             buttonSearch.Enabled = false;
             // The thread is kept in searchThread so that Stop and New Search can abort it.
-            var thread = new Thread(this.Search);
-            searchThread = thread;
+            searchThread = new Thread(this.Search);
             // Search leaves Selected holding the last root's answer, so it is worked out afresh
             // from every root here.
             Selected = false;
@@ -100,7 +99,7 @@ namespace JalviNix
                 }
                 // Search stays off until this search ends or is stopped, so that only one worker
                 // fills the rows and searchResultList.
-                thread.Start();
+                searchThread.Start();
             }
             else
             {
@@ -181,9 +180,7 @@ namespace JalviNix
             try
             {
                 NSFInfo tag = (NSFInfo)Node.Tag;
-                String Mailbox = tag.Title != null ? tag.Title : Node.Text;
                 folderId = Node.Name;
-                int count = 0;
                 // A checked node scans its own view and then its children. An unchecked node only
                 // recurses, so checked folders under an unchecked parent are still searched.
                 if (Node.Checked == true)
@@ -202,7 +199,7 @@ namespace JalviNix
                             // entry does not end the folder scan.
                             try
                             {
-                                MapiMessage message = new MapiMessage();
+                                MapiMessage message;
                                 NotesDocument doc = EntryCol.GetNthEntry(i).Document;
                                 // The converter is chosen by folder kind in this order: a node
                                 // text containing "Calendar" wins over a notebook file, which wins
@@ -324,7 +321,6 @@ namespace JalviNix
                                 {
 
                                 }                               
-                                count += 1;                                
                             }
                             catch (Exception ex)
                             {
@@ -332,7 +328,6 @@ namespace JalviNix
                             }
                         }
                     }
-                    count = 0;
                     if (Node.Nodes.Count > 0)
                     {
                         foreach (TreeNode TreeNode in Node.Nodes)
@@ -502,12 +497,12 @@ namespace JalviNix
         {
             SearchImage.Visible = false;
             Selected = true;
-            // TrimEnd(c) strips trailing digits, parentheses and spaces, so "Inbox (12)" is
+            // TrimEnd(trimChars) strips trailing digits, parentheses and spaces, so "Inbox (12)" is
             // recorded as "Inbox". A name that really ends in a digit loses it too, so "Project 2"
             // becomes "Project". The node currently shown at the top of the view is not recorded.
-            if (e.Node != treeViewSearch.TopNode && !CheckedNodeList.Contains(e.Node.Text.TrimEnd(c)))
+            if (e.Node != treeViewSearch.TopNode && !CheckedNodeList.Contains(e.Node.Text.TrimEnd(trimChars)))
             {
-                CheckedNodeList.Add(e.Node.Text.TrimEnd(c));
+                CheckedNodeList.Add(e.Node.Text.TrimEnd(trimChars));
             }
 
             // Setting Checked on a child raises AfterCheck again for that child. This cascades the
