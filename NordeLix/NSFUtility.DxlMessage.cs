@@ -47,8 +47,7 @@ namespace NordeLix
                     // GetElementsByTagName returns a live list. It is evaluated only when it is
                     // enumerated, so it reflects the par removals made below.
                     XmlNodeList Local_pictureList = Local_xmldoc.GetElementsByTagName("picture");
-                    bool Local_picAvailable = false;
-                    int Local_helpind = 0;
+                    int Local_pictureIndex = 0;
                     
                     foreach (XmlNode Local_child in Local_xmldoc.GetElementsByTagName("richtext"))
                     {
@@ -62,7 +61,7 @@ namespace NordeLix
                             }
                         }
                     }
-                    if (Local_pictureList.Count > 0 || Local_pictureList.Count > 0 && Local_picAvailable)
+                    if (Local_pictureList.Count > 0)
                     {
                         try
                         {
@@ -72,7 +71,7 @@ namespace NordeLix
                                 // example, UNID "AB12" gives "AB120", then "AB121". The counter
                                 // advances for every picture, even one with no image child, so ids
                                 // never repeat within a document.
-                                string Local_cid = _doc.UniversalID + Local_helpind++;
+                                string Local_cid = _doc.UniversalID + Local_pictureIndex++;
                                 foreach (XmlNode Local_innerChild in Local_childNode.ChildNodes)
                                 {
                                     if (Local_innerChild.Name == "gif" || Local_innerChild.Name == "jpeg" || Local_innerChild.Name == "jpg")
@@ -92,17 +91,17 @@ namespace NordeLix
                                 // by a single img whose src is "cid:" plus the id. The linked
                                 // resource added later must use that same id.
                                 _docLink.XmlNode.RemoveAll();
-                                XmlNode _xnode1 = Local_xmldoc.CreateElement("img");
-                                XmlAttribute _xatt2 = Local_xmldoc.CreateAttribute("src");
+                                XmlNode _imgNode = Local_xmldoc.CreateElement("img");
+                                XmlAttribute _srcAttr = Local_xmldoc.CreateAttribute("src");
                                 // This "cid:" value must match the ContentId set on the linked
                                 // resource, or the mail client will not show the image inline.
-                                _xatt2.Value = "cid:" + _docLink.CID;
-                                _xnode1.Attributes.Append(_xatt2);
+                                _srcAttr.Value = "cid:" + _docLink.CID;
+                                _imgNode.Attributes.Append(_srcAttr);
                                 foreach (XmlAttribute attr in _docLink.Attributes)
                                 {
-                                    _xnode1.Attributes.Append(attr);
+                                    _imgNode.Attributes.Append(attr);
                                 }
-                                _docLink.XmlNode.AppendChild(_xnode1);                     
+                                _docLink.XmlNode.AppendChild(_imgNode);                     
                             }
                         }
                         catch (Exception) { }
@@ -180,9 +179,9 @@ namespace NordeLix
                         // outside any font element does not reach the message.
                         foreach (XmlNode _node in Local_xmldoc.GetElementsByTagName("font"))
                         {
-                            foreach (XmlNode _node1 in _node.ChildNodes)
+                            foreach (XmlNode _fontChild in _node.ChildNodes)
                             {
-                                Local_xmlString += convertNodesToMsg(_node1);
+                                Local_xmlString += convertNodesToMsg(_fontChild);
                             }
                             // Each run of five "&nbsp" is collapsed to a single "&nbsp".
                             Local_xmlString = Local_xmlString.Replace("&nbsp&nbsp&nbsp&nbsp&nbsp", "&nbsp");
@@ -554,12 +553,12 @@ namespace NordeLix
                                 // values is looked up as one attachment.
                                 if (Local_item.Name.Equals("$File"))
                                 {
-                                    object[] Local_domObj = (object[])Local_item.Values;
-                                    for (int j = 0; j < Local_domObj.Length; j++)
+                                    object[] Local_fileNames = (object[])Local_item.Values;
+                                    for (int j = 0; j < Local_fileNames.Length; j++)
                                     {
                                         try
                                         {
-                                            NotesEmbeddedObject _obj = _doc.GetAttachment(Local_domObj[j].ToString());
+                                            NotesEmbeddedObject _obj = _doc.GetAttachment(Local_fileNames[j].ToString());
                                             string Local_tempDir = Path.GetFullPath(Path.GetTempPath());
                                             // The attachment name is decoded and joined to the
                                             // temp folder, then normalised by Path.GetFullPath.

@@ -170,9 +170,9 @@ namespace NordeLix
 
                 string strPreamble = mimeEntity.Preamble;
 
-                for (NotesMIMEEntity iChildEntity = mimeEntity.GetFirstChildEntity(); iChildEntity != null; iChildEntity = iChildEntity.GetNextEntity(SEARCH_PATH.SEARCH_DEPTH))
+                for (NotesMIMEEntity childEntity = mimeEntity.GetFirstChildEntity(); childEntity != null; childEntity = childEntity.GetNextEntity(SEARCH_PATH.SEARCH_DEPTH))
                 {
-                    ParseMIMEMess(sw, iChildEntity);
+                    ParseMIMEEntity(sw, childEntity);
                 }
 
                 // Writing the closing boundary after all children ends the multipart body. The
@@ -188,7 +188,7 @@ namespace NordeLix
          /// </summary>
          /// <param name="sw"></param>
          /// <param name="mimeEntity"></param>
-        private void ParseMIMEMess(StreamWriter sw, NotesMIMEEntity mimeEntity)
+        private void ParseMIMEEntity(StreamWriter sw, NotesMIMEEntity mimeEntity)
         {
             try
             {
@@ -213,15 +213,15 @@ namespace NordeLix
                 if (entryContent.StartsWith("multipart/"))
                 {
                     strPreamble = mimeEntity.Preamble;
-                    NotesMIMEEntity iChildEntity = mimeEntity.GetFirstChildEntity();
+                    NotesMIMEEntity childEntity = mimeEntity.GetFirstChildEntity();
                     // Children are written only when the entity has a preamble. A child that
                     // throws is swallowed and the walk goes on to the next sibling.
-                    while (iChildEntity != null && strPreamble != null)
+                    while (childEntity != null && strPreamble != null)
                     {
                         try
                         {
-                            ParseMIMEMess(sw, iChildEntity);
-                            iChildEntity = iChildEntity.GetNextEntity(SEARCH_PATH.SEARCH_DEPTH);
+                            ParseMIMEEntity(sw, childEntity);
+                            childEntity = childEntity.GetNextEntity(SEARCH_PATH.SEARCH_DEPTH);
                         }
                         catch (Exception ex)
                         {
@@ -238,8 +238,7 @@ namespace NordeLix
 
         public Aspose.Email.Mapi.MapiMessage ToMapiMessage(NotesDocument Mail)
         {
-            Aspose.Email.Mapi.MapiMessage message = new Aspose.Email.Mapi.MapiMessage();
-            Aspose.Email.MailMessage mailMessage = new Aspose.Email.MailMessage();
+            Aspose.Email.MailMessage mailMessage;
 
             // Reading Body as raw MIME entities needs MIME conversion off. It is switched back on
             // before the attachments are read and again before returning.
@@ -293,21 +292,21 @@ namespace NordeLix
                         if (Mail.HasEmbedded)
                         {
 
-                            object[] temp = (object[])Mail.Items;
+                            object[] items = (object[])Mail.Items;
                             String fileName = String.Empty;
 
-                            for (int i = 0; i < temp.Length; i++)
+                            for (int i = 0; i < items.Length; i++)
                             {
-                                NotesItem notesItem = (NotesItem)temp[i];
+                                NotesItem notesItem = (NotesItem)items[i];
                                 if (notesItem.Name.Equals("$FILE"))
                                 {
-                                    object[] ocBody = (object[])notesItem.Values;
+                                    object[] fileNames = (object[])notesItem.Values;
 
-                                    for (int j = 0; j < ocBody.Length; j++)
+                                    for (int j = 0; j < fileNames.Length; j++)
                                     {
                                         try
                                         {
-                                            NotesEmbeddedObject notesAttachment = Mail.GetAttachment(ocBody[j].ToString());
+                                            NotesEmbeddedObject notesAttachment = Mail.GetAttachment(fileNames[j].ToString());
                                             // Only the file name part of the attachment name is
                                             // used, under the temp folder. Two attachments with
                                             // the same name go to the same path, and the later
@@ -338,9 +337,9 @@ namespace NordeLix
 
             // The message is converted only after the HTML body and attachments are final, so
             // those changes are carried into the MAPI message.
-            Aspose.Email.Mapi.MapiMessage message1 = Aspose.Email.Mapi.MapiMessage.FromMailMessage(mailMessage);
+            Aspose.Email.Mapi.MapiMessage message = Aspose.Email.Mapi.MapiMessage.FromMailMessage(mailMessage);
             m_session.ConvertMime = true;
-            return message1;
+            return message;
         }
     }
 }
