@@ -10,31 +10,31 @@ namespace NordeLix
         public MapiMessage ToMapiCalendar(NotesDocument Mail)
         {
             MapiCalendar Calendar = new MapiCalendar();
-            MapiRecipientCollection tolist = new MapiRecipientCollection();
+            MapiRecipientCollection recipients = new MapiRecipientCollection();
 
             try
             {
                 // Recipient names have "/" removed and spaces turned into "@". Entries that fail
                 // to add are skipped one at a time. A failure in the SendTo or CopyTo cast drops
                 // all remaining recipients.
-                foreach (string a in (object[])Mail.GetItemValue("SendTo"))
+                foreach (string recipient in (object[])Mail.GetItemValue("SendTo"))
                 {
                     try
                     {
-                        if (a != string.Empty)
+                        if (recipient != string.Empty)
                         {
-                            tolist.Add(a.ToString().Replace("/", string.Empty).Replace(" ", "@"), string.Empty, MapiRecipientType.MAPI_TO);
+                            recipients.Add(recipient.Replace("/", string.Empty).Replace(" ", "@"), string.Empty, MapiRecipientType.MAPI_TO);
                         }
                     }
                     catch (Exception ex) { }
                 }
 
-                foreach (string Item in (object[])Mail.GetItemValue("CopyTo"))
+                foreach (string recipient in (object[])Mail.GetItemValue("CopyTo"))
                 {
                     try
                     {
-                        if (Item != string.Empty)
-                            tolist.Add(Item.ToString().Replace("/", string.Empty).Replace(" ", "@"), string.Empty, MapiRecipientType.MAPI_CC);
+                        if (recipient != string.Empty)
+                            recipients.Add(recipient.Replace("/", string.Empty).Replace(" ", "@"), string.Empty, MapiRecipientType.MAPI_CC);
                     }
                     catch (Exception ex) { }
                 }
@@ -50,24 +50,24 @@ namespace NordeLix
             }
             from = from.Replace('/', '@');
 
-            string Text = DisplayString(Mail.GetItemValue("MeetingType"));
+            string meetingType = DisplayString(Mail.GetItemValue("MeetingType"));
             // MeetingType picks the message class. Only type 3 passes organizer and recipients to
             // the constructor. Any value other than 1 to 4 falls through to the reminder class.
-            if (Text == "1")
+            if (meetingType == "1")
             {
                 Calendar = new MapiCalendar(string.Empty, string.Empty, "MEETING", System.DateTime.Now, System.DateTime.Now);
             }
-            else if (Text == "2")
+            else if (meetingType == "2")
             {
                 Calendar = new MapiCalendar(string.Empty, string.Empty, "APPT", System.DateTime.Now, System.DateTime.Now);
                 Calendar.IsAllDay = true;
 
             }
-            else if (Text == "3")
+            else if (meetingType == "3")
             {
-                Calendar = new MapiCalendar(string.Empty, string.Empty, "MEETING REQ", System.DateTime.Now, System.DateTime.Now, from, tolist);
+                Calendar = new MapiCalendar(string.Empty, string.Empty, "MEETING REQ", System.DateTime.Now, System.DateTime.Now, from, recipients);
             }
-            else if (Text == "4")
+            else if (meetingType == "4")
             {
                 Calendar = new MapiCalendar(string.Empty, string.Empty, "MEETING RESP", System.DateTime.Now, System.DateTime.Now);
             }
@@ -76,10 +76,10 @@ namespace NordeLix
                 Calendar = new MapiCalendar(string.Empty, string.Empty, "Notes.IpmnotescontactReminder", System.DateTime.Now, System.DateTime.Now);
             }
 
-            bool Result = false;
+            bool isAlarmSet = false;
             // A reminder is set only when Alarm parses as a boolean true. Any other text leaves it
             // off.
-            Calendar.ReminderSet = bool.TryParse(DisplayString(Mail.GetItemValue("Alarm")), out Result) && Result;
+            Calendar.ReminderSet = bool.TryParse(DisplayString(Mail.GetItemValue("Alarm")), out isAlarmSet) && isAlarmSet;
             if (Calendar.ReminderSet)
             {
                 try
@@ -117,7 +117,7 @@ namespace NordeLix
             //Set email's body
             try
             {
-                Calendar.Body = Convert.ToString(Mail.GetFirstItem("Body").Text);
+                Calendar.Body = Mail.GetFirstItem("Body").Text;
             }
             catch (Exception ex)
             { }
@@ -133,7 +133,7 @@ namespace NordeLix
             //Set appointment subject
             try
             {
-                Calendar.Subject = ReplaceFilterString(Convert.ToString(Mail.GetFirstItem("Subject").Text), "\r");
+                Calendar.Subject = ReplaceFilterString(Mail.GetFirstItem("Subject").Text, "\r");
             }
             catch (Exception ex)
             { }
@@ -143,7 +143,7 @@ namespace NordeLix
             {
                 // Dates are converted to UTC. A parse failure resets the default value, which the
                 // fallback below checks for.
-                Calendar.StartDate = Convert.ToDateTime(Convert.ToString(Mail.GetFirstItem("StartDateTime").Text)).ToUniversalTime();
+                Calendar.StartDate = Convert.ToDateTime(Mail.GetFirstItem("StartDateTime").Text).ToUniversalTime();
             }
             catch (Exception ex)
             {
@@ -153,7 +153,7 @@ namespace NordeLix
             //Set End Time
             try
             {
-                Calendar.EndDate = Convert.ToDateTime(Convert.ToString(Mail.GetFirstItem("EndDateTime").Text)).ToUniversalTime();
+                Calendar.EndDate = Convert.ToDateTime(Mail.GetFirstItem("EndDateTime").Text).ToUniversalTime();
                 // The submit flag is set only when EndDateTime parsed, since it follows that parse
                 // in the same try.
                 Calendar.SetMessageFlags(MapiMessageFlags.MSGFLAG_SUBMIT);
@@ -169,27 +169,27 @@ namespace NordeLix
 
                 // Read before the Form check, so a missing $REF item can throw here even for
                 // entries that are not appointments.
-                object[] Items = (object[])Mail.GetItemValue("$REF");
+                object[] refValues = (object[])Mail.GetItemValue("$REF");
 
                 if (DisplayString(Mail.GetItemValue("Form")) == "Appointment")
                 {
-                    foreach (object Item in Items)
+                    foreach (object refValue in refValues)
                     {
-                        refKey += Item.ToString();
+                        refKey += refValue.ToString();
                     }
                     // Key is subject plus the concatenated $REF values. The first entry seen for a
                     // key stores 1 and keeps its unshifted dates. Each later entry with the same
                     // key is shifted by the stored count, which then goes up by one. So the second
                     // gets shift 1, the third shift 2, and so on.
-                    if (ht.Contains(Calendar.Subject + refKey) == true)
+                    if (appointmentIndex.Contains(Calendar.Subject + refKey) == true)
                     {
-                        Calendar.StartDate = Convert.ToDateTime(DisplayStringByIndex(Mail.GetItemValue("StartDateTime"), (int)ht[Calendar.Subject + refKey]));
-                        Calendar.EndDate = Convert.ToDateTime(DisplayStringByIndex(Mail.GetItemValue("EndDateTime"), (int)ht[Calendar.Subject + refKey]));
-                        ht[Calendar.Subject + refKey] = (int)ht[Calendar.Subject + refKey] + 1;
+                        Calendar.StartDate = Convert.ToDateTime(DisplayStringByIndex(Mail.GetItemValue("StartDateTime"), (int)appointmentIndex[Calendar.Subject + refKey]));
+                        Calendar.EndDate = Convert.ToDateTime(DisplayStringByIndex(Mail.GetItemValue("EndDateTime"), (int)appointmentIndex[Calendar.Subject + refKey]));
+                        appointmentIndex[Calendar.Subject + refKey] = (int)appointmentIndex[Calendar.Subject + refKey] + 1;
                     }
                     else
                     {
-                        ht.Add(Calendar.Subject + refKey, 1);
+                        appointmentIndex.Add(Calendar.Subject + refKey, 1);
 
                         Calendar.StartDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("StartDateTime")));
                         Calendar.EndDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("EndDateTime")));

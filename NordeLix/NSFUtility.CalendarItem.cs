@@ -11,25 +11,25 @@ namespace NordeLix
             MapiRecipientCollection mailRecipientCollection = new MapiRecipientCollection();
             try
             {
-                foreach (string a in Mail.GetItemValue("Recipients")) // Get recipients
+                foreach (string recipient in Mail.GetItemValue("Recipients")) // Get recipients
                 {
                     try
                     {
-                        if (a != string.Empty)
+                        if (recipient != string.Empty)
                         {
-                            mailRecipientCollection.Add(a.ToString().Replace("CN=", string.Empty).Replace("/O=", "@"), string.Empty, MapiRecipientType.MAPI_TO);
+                            mailRecipientCollection.Add(recipient.Replace("CN=", string.Empty).Replace("/O=", "@"), string.Empty, MapiRecipientType.MAPI_TO);
                         }
                     }
                     catch (Exception) { }
                 }
 
-                foreach (string a in Mail.GetItemValue("CopyTo")) // Get CopyTo Recipients
+                foreach (string recipient in Mail.GetItemValue("CopyTo")) // Get CopyTo Recipients
                 {
                     try
                     {
-                        if (a != string.Empty)
+                        if (recipient != string.Empty)
                         {
-                            mailRecipientCollection.Add(a.ToString().Replace("CN=", string.Empty).Replace("/O=", "@"), string.Empty, MapiRecipientType.MAPI_CC);
+                            mailRecipientCollection.Add(recipient.Replace("CN=", string.Empty).Replace("/O=", "@"), string.Empty, MapiRecipientType.MAPI_CC);
                         }
                     }
                     catch (Exception) { }
@@ -52,24 +52,24 @@ namespace NordeLix
 
             // Selects the message class; any value other than 8, 10, 5 or 7, including a missing
             // one, yields a canceled meeting.
-            string tempType = (string)Mail.GetItemValue("$BusyTimeType")[0];
+            string busyTimeType = (string)Mail.GetItemValue("$BusyTimeType")[0];
 
-            if (tempType == "8")
+            if (busyTimeType == "8")
             {
                 Calendar = new MapiCalendar(string.Empty, string.Empty, "IPM.SAMC.Microsoft Schedule.Request", DateTime.Now, DateTime.Now);
             }
-            else if (tempType == "10")
+            else if (busyTimeType == "10")
             {
                 Calendar = new MapiCalendar(string.Empty, string.Empty, "IPM.SAMC.Microsoft Schedule.Out of Office", DateTime.Now, DateTime.Now);
                 Calendar.IsAllDay = true;
             }
-            else if (tempType == "5")
+            else if (busyTimeType == "5")
             {
                 // Only this kind gets the organizer and the recipient list; the other kinds drop
                 // the collected recipients.
                 Calendar = new MapiCalendar(string.Empty, string.Empty, "IPM.SAMC.Microsoft Schedule.Meeting.Request", DateTime.Now, DateTime.Now, OrganizerName, mailRecipientCollection);
             }
-            else if (tempType == "7")
+            else if (busyTimeType == "7")
             {
                 Calendar = new MapiCalendar(string.Empty, string.Empty, "IPM.SAMC.Microsoft Schedule.Appointment", DateTime.Now, DateTime.Now);
             }
@@ -140,8 +140,8 @@ namespace NordeLix
                     {
                         // Example: the first match stores 1 and keeps the original dates; the
                         // second is shifted one day and stores 2; the third is shifted two days.
-                        Calendar.StartDate = Convert.ToDateTime(Convert.ToDateTime((object)Mail.GetItemValue("StartDateTime")[0]).AddDays((int)dicStart[Calendar.Subject + strStartSubject]));
-                        Calendar.EndDate = Convert.ToDateTime(Convert.ToDateTime((object)Mail.GetItemValue("EndDateTime")[0]).AddDays((int)dicStart[Calendar.Subject + strStartSubject]));
+                        Calendar.StartDate = Convert.ToDateTime((object)Mail.GetItemValue("StartDateTime")[0]).AddDays((int)dicStart[Calendar.Subject + strStartSubject]);
+                        Calendar.EndDate = Convert.ToDateTime((object)Mail.GetItemValue("EndDateTime")[0]).AddDays((int)dicStart[Calendar.Subject + strStartSubject]);
                         // The counter grows only after both dates are shifted, so the stored value
                         // is always the offset the next duplicate will get.
                         dicStart[Calendar.Subject + strStartSubject] = (int)dicStart[Calendar.Subject + strStartSubject] + 1;

@@ -22,7 +22,7 @@ namespace NordeLix
 
         private Hashtable attachMEMBERS = new Hashtable();
         private Hashtable dicStart = new Hashtable();
-        private Hashtable ht = new Hashtable();
+        private Hashtable appointmentIndex = new Hashtable();
         private Hashtable recurrenceIndex = new Hashtable();
 
         #region "Convert Attachements"
