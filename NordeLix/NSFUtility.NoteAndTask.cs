@@ -64,8 +64,7 @@ namespace NordeLix
                     // name in that array is handled.
                     if (item.Name.Equals("$FILE"))
                     {
-                        object[] attinfo;
-                        attinfo = (object[])item.Values;
+                        object[] attinfo = (object[])item.Values;
                         foreach (object filename in attinfo)
                         {
                             // Extract, read, then delete must stay in this order. The bytes are
@@ -119,8 +118,7 @@ namespace NordeLix
                 {
                     if (item.Name.Equals("$FILE"))
                     {
-                        object[] attinfo;
-                        attinfo = (object[])item.Values;
+                        object[] attinfo = (object[])item.Values;
                         foreach (object filename in attinfo)
                         {
                             Mail.GetAttachment(filename.ToString()).ExtractFile(TempFilePath(Mail.GetAttachment(filename.ToString()).Name));
@@ -176,8 +174,7 @@ namespace NordeLix
                 // progress.
                 if (item.Name == "TaskComplete")
                 {
-                    string val = item.Text;
-                    mapimessage.Status = val == "1" ? MapiTaskStatus.Completed : MapiTaskStatus.InProgress;
+                    mapimessage.Status = item.Text == "1" ? MapiTaskStatus.Completed : MapiTaskStatus.InProgress;
 
 
                 }
@@ -203,8 +200,7 @@ namespace NordeLix
                 {
                     if (item.Name.Equals("$FILE"))
                     {
-                        object[] attinfo;
-                        attinfo = (object[])item.Values;
+                        object[] attinfo = (object[])item.Values;
                         foreach (object filename in attinfo)
                         {
                             Mail.GetAttachment(filename.ToString()).ExtractFile(TempFilePath(Mail.GetAttachment(filename.ToString()).Name));
@@ -251,8 +247,7 @@ namespace NordeLix
                 }
                 if (item.Name == "TaskComplete")
                 {
-                    string val = item.Text;
-                    mapimessage.Status = val == "1" ? MapiTaskStatus.Completed : MapiTaskStatus.InProgress;
+                    mapimessage.Status = item.Text == "1" ? MapiTaskStatus.Completed : MapiTaskStatus.InProgress;
 
 
                 }
@@ -277,8 +272,7 @@ namespace NordeLix
                 {
                     if (item.Name.Equals("$FILE"))
                     {
-                        object[] attinfo;
-                        attinfo = (object[])item.Values;
+                        object[] attinfo = (object[])item.Values;
                         foreach (object filename in attinfo)
                         {
                             Mail.GetAttachment(filename.ToString()).ExtractFile(TempFilePath(Mail.GetAttachment(filename.ToString()).Name));
@@ -330,8 +324,7 @@ namespace NordeLix
                 }
                 if (item.Name == "TaskComplete")
                 {
-                    string val = item.Text;
-                    mapimessage.Status = val == "1" ? MapiTaskStatus.Completed : MapiTaskStatus.InProgress;
+                    mapimessage.Status = item.Text == "1" ? MapiTaskStatus.Completed : MapiTaskStatus.InProgress;
 
 
                 }
@@ -359,8 +352,7 @@ namespace NordeLix
                 {
                     if (item.Name.Equals("$FILE"))
                     {
-                        object[] attinfo;
-                        attinfo = (object[])item.Values;
+                        object[] attinfo = (object[])item.Values;
                         foreach (object filename in attinfo)
                         {
                             Mail.GetAttachment(filename.ToString()).ExtractFile(TempFilePath(Mail.GetAttachment(filename.ToString()).Name));
@@ -405,9 +397,7 @@ namespace NordeLix
             {
                 return "";
             }
-            Type type = obj.GetType();
-            object[] arr;
-            arr = (Object[])obj;
+            object[] arr = (Object[])obj;
             return arr[0].ToString();
 
         }
@@ -421,9 +411,7 @@ namespace NordeLix
             {
                 return "";
             }
-            Type type = o.GetType();
-            object[] arr;
-            arr = (Object[])o;
+            object[] arr = (Object[])o;
             return arr[i].ToString();
 
         }
@@ -439,9 +427,9 @@ namespace NordeLix
         /// <summary>
         /// Decodes Base64 text into a UTF-8 string. Invalid Base64 throws FormatException.
         /// </summary>
-        private string km(string i)
+        private string DecodeBase64(string text)
         {
-            byte[] decBytes = Convert.FromBase64String(i);
+            byte[] decBytes = Convert.FromBase64String(text);
             return Encoding.UTF8.GetString(decBytes);
         }
         /// <summary>
@@ -452,14 +440,14 @@ namespace NordeLix
         {
             return text.Replace(filter, string.Empty);
         }
-        private string ck(string i)
+        private string RemoveCharacterReferences(string text)
         {
             // Removes "&#" followed by an optional x and one to five hex or decimal characters. A
             // trailing semicolon is not part of the match, so "a&#65;b<p>c" becomes "a;b\r\nc".
-            string regex2 = "&#(x)?([0-9|A-F]{1,5})";
-            Regex re = new Regex(regex2, RegexOptions.IgnoreCase);
+            string pattern = "&#(x)?([0-9|A-F]{1,5})";
+            Regex re = new Regex(pattern, RegexOptions.IgnoreCase);
             // The "<p>" replacement is ordinal and case-sensitive, so "<P>" stays as it is.
-            return re.Replace(i, "").Replace("<p>", "\r\n");
+            return re.Replace(text, "").Replace("<p>", "\r\n");
 
 
         }
