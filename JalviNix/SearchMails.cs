@@ -330,13 +330,13 @@ namespace JalviNix
                     }
                     if (Node.Nodes.Count > 0)
                     {
-                        foreach (TreeNode TreeNode in Node.Nodes)
+                        foreach (TreeNode child in Node.Nodes)
                         {
                             Selected = false;
                             IsNodeSelected(Node);
                             if (Selected == true)
                             {
-                                SearchMessages(TreeNode);
+                                SearchMessages(child);
                             }
                         }
                     }
@@ -345,13 +345,13 @@ namespace JalviNix
                 {
                     if (Node.Nodes.Count > 0)
                     {
-                        foreach (TreeNode TreeNode in Node.Nodes)
+                        foreach (TreeNode child in Node.Nodes)
                         {
                             Selected = false;
                             IsNodeSelected(Node);
                             if (Selected == true)
                             {
-                                SearchMessages(TreeNode);
+                                SearchMessages(child);
                             }
                         }
                     }
@@ -695,9 +695,9 @@ namespace JalviNix
             }
             else if (Node.Nodes.Count > 0)
             {
-                foreach (TreeNode TreeNode in Node.Nodes)
+                foreach (TreeNode child in Node.Nodes)
                 {
-                    IsNodeSelected(TreeNode);
+                    IsNodeSelected(child);
                 }
             }
         }
