@@ -126,7 +126,7 @@ namespace NordeLix
                             if (LeafNode.Name == "lswrap")
                             {
                                 XmlNode TextListItem = LeafNode.Attributes.GetNamedItem("SzUIPrefix");
-                                TextListItemString = (TextListItem != null) ? TextListItem.Value : "Attachment" + ".txt";
+                                TextListItemString = (TextListItem != null) ? TextListItem.Value : "Attachment.txt";
                                 BoldStr = (LeafNode.Attributes.GetNamedItem("BOLD") != null) ? LeafNode.Attributes.GetNamedItem("BOLD").Value : string.Empty;
                                 SizeOfStr = (LeafNode.Attributes.GetNamedItem("SIZE") != null) ? LeafNode.Attributes.GetNamedItem("SIZE").Value : string.Empty;
                                 ItalicStr = ((LeafNode.Attributes.GetNamedItem("ITALIC") != null) ? ((LeafNode.Attributes.GetNamedItem("ITALIC").Value == "Italic") ? "true" : LeafNode.Attributes.GetNamedItem("ITALIC").Value) : "false");
